@@ -1,0 +1,191 @@
+namespace AlleNex.Path
+{
+    using System.Linq;
+    using UnityEngine;
+    using UnityEngine.Events;
+
+    [ExecuteAlways]
+    public class PathCreator : MonoBehaviour
+    {
+        [SerializeField, HideInInspector] private Path _path;
+
+        [SerializeField, HideInInspector] public UnityEvent PathModified;
+        [HideInInspector, SerializeField] private bool _pathClosed;
+        [SerializeField, HideInInspector] private string _savePathName;
+        [HideInInspector] public PathSavedData PathSaved;
+        [HideInInspector, SerializeField] private bool _debugDraw = true;
+        
+        
+        #region Properties
+        public int SelectedSegmentIndex { get; set; } = -1;
+
+        public bool PathClosed
+        {
+            get => _pathClosed;
+            set => SetPathClosed(value);
+        }
+
+        public string SavePathName
+        {
+            get => _savePathName;
+            set => _savePathName = value;
+        }
+
+        public Path Path
+        {
+            get => _path;
+            private set => _path = value;
+        }
+        
+        public bool DebugDraw 
+        {
+            get => _debugDraw;
+            set => _debugDraw = value;
+        }
+        #endregion
+
+        #region Mono References
+
+        private void OnEnable()
+        {
+            if (!DebugDraw)
+            {
+                for (int i = 0; i < Path.NumPoints; i++)
+                {
+                    Path[i].PointTransform.gameObject.hideFlags = HideFlags.HideInHierarchy;
+                }
+            }
+           
+        }
+
+        [ContextMenu("CreatePath")]
+        public void CreateNewPath()
+        {
+            // NumSegments is nullable, so the comparison is false when there is no path yet.
+            if (Path?.NumSegments > 0)
+            {
+                PathClosed = false;
+                DeleteAllPoints();
+            }
+            
+            var points = GeneratePointsAndSubscribe(0, 4, transform);
+            
+            Path = new Path(points, transform.position);
+            // Point layout is anchor, control, control, anchor, so each control point is parented
+            // to its own anchor.
+            points[1].PointTransform.parent = points[0].PointTransform;
+            points[2].PointTransform.parent = points[3].PointTransform;
+            PathModified?.Invoke();
+        }
+
+        private void DeleteAllPoints()
+        {
+        }
+
+        private void SetPathClosed(bool value)
+        {
+            if (_pathClosed == value) return;
+            _pathClosed = value;
+
+            if (_pathClosed)
+            {
+                // The new points are numbered from NumPoints onward, after the current last
+                // anchor.
+                var points = GeneratePointsAndSubscribe(Path.NumPoints, 2, transform);
+                // The first new control point belongs to the current last anchor, and the second
+                // to anchor 0, which closes the loop.
+                points[0].PointTransform.parent = Path[Path.NumPoints - 1].PointTransform;
+                points[1].PointTransform.parent = Path[0].PointTransform;
+
+                Path.ChangeCloseValue(_pathClosed, points);
+            }
+            else
+            {
+                // The second deletion reads NumPoints again before Path shrinks; both run before
+                // ChangeCloseValue removes the entries from the list.
+                DeleteAndUnsubscribe(Path.NumPoints - 2);
+                DeleteAndUnsubscribe(Path.NumPoints - 1);
+
+                Path.ChangeCloseValue(_pathClosed);
+                PathModified?.Invoke();
+            }
+        }
+
+        public void CreateAndAdSegment(Vector3 position)
+        {
+            Path.AddSegment(GeneratePointsAndSubscribe(Path.NumPoints, 3, transform), position);
+            PathModified?.Invoke();
+        }
+
+        public void CreateAndSplitSegment(Vector3 position, int segmentIndex)
+        {
+            // New points are numbered from segmentIndex*3-1, which is not the insertion position.
+            // SplitSegment renumbers them afterwards.
+            Path.SplitSegment(GeneratePointsAndSubscribe(segmentIndex * 3 - 1, 3, transform), position, segmentIndex );
+            PathModified?.Invoke();
+        }
+
+        public void DeleteSegment(int anchorIndex)
+        {
+            var deletedPoints = Path.DeleteSegment(anchorIndex);
+            if(deletedPoints != null)
+            {
+                foreach (var point in deletedPoints.Where(point => point.PointTransform != null))
+                {
+                    point.Move.RemoveAllListeners();
+                }
+            }
+            PathModified?.Invoke();
+        }
+
+        public int GetClosestAnchorIndex(Vector3 point)
+        {
+            return Path.GetClosestAnchorIndex(point, transform.position);
+        }
+
+        public int GetClosestSegment(Vector3 mousePos, float minDstToSegment)
+        {
+            return -1;
+        }
+        #endregion
+
+        #region Private Methods
+        private Point[] GeneratePointsAndSubscribe(int index, int count, Transform parent = null)
+        {
+            return null;
+        }
+
+        private void AnchorTypeChanged(int index, AnchorType anchorType)
+        {
+            Path[index].Type = anchorType;
+        }
+
+        private void DeleteAndUnsubscribe(int index)
+        {
+        }
+        #endregion
+
+        #region Events Response
+        [SerializeField]
+        private void PointMoved(int index)
+        {
+            // Anchors carry their control points as children, so no correction is needed for them.
+            if (index % 3 == 0)
+            {
+                PathModified?.Invoke();
+                return;
+            }
+            // The control point's own anchor: index+1 for a control before an anchor, and index-1
+            // for one after. Past the end it wraps to anchor 0 on a closed path.
+            int anchorIndex  = (index + 1) % 3 == 0 ? index + 1 : index - 1;
+            if(anchorIndex >= Path.NumPoints)
+                anchorIndex = 0;
+            PathModified?.Invoke();
+
+            // BROKEN anchors let their two control points move independently.
+            if(Path[anchorIndex].Type == AnchorType.BROKEN) return;
+            Path.CorrectControlPoint(index);
+        }
+        #endregion
+    }
+}

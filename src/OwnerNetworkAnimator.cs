@@ -1,0 +1,9 @@
+using Unity.Netcode.Components;
+
+public class OwnerNetworkAnimator : NetworkAnimator
+{
+    protected override bool OnIsServerAuthoritative()
+    {
+        return false;
+    }
+}
