@@ -59,7 +59,7 @@ public class FinalCinematic : MonoBehaviour
             if (!StaticInstance<CollectablesManager>.Instance.HasAchievement(Achievements.CompleteGame2H))
             {
                 StaticInstance<GameManager>.Instance.CompletedUnder2Hours = true;
-                StaticInstance<CollectablesManager>.Instance.AchievementCompleted(Achievements.CompleteGame2H, hideAchievement: false, showProgress: false);
+                StaticInstance<CollectablesManager>.Instance.AchievementCompleted(Achievements.CompleteGame2H, true, false);
             }
         }
 
@@ -70,7 +70,7 @@ public class FinalCinematic : MonoBehaviour
             if (!StaticInstance<CollectablesManager>.Instance.HasAchievement(Achievements.Speedrun2))
             {
                 StaticInstance<GameManager>.Instance.CompletedUnder30min = true;
-                StaticInstance<CollectablesManager>.Instance.AchievementCompleted(Achievements.Speedrun2, hideAchievement: false, showProgress: false);
+                StaticInstance<CollectablesManager>.Instance.AchievementCompleted(Achievements.Speedrun2, true, false);
             }
         }
 
@@ -81,7 +81,7 @@ public class FinalCinematic : MonoBehaviour
         if (_achievements == Achievements.FinishSingle && !StaticInstance<CollectablesManager>.Instance.HasAchievement(Achievements.FinishSingle))
             StaticInstance<GameManager>.Instance.SinglePlayerCompleted = true;
 
-        StaticInstance<CollectablesManager>.Instance.AchievementCompleted(_achievements, hideAchievement: false, showProgress: false);
+        StaticInstance<CollectablesManager>.Instance.AchievementCompleted(_achievements, true, false);
 
         _cinematicStarted = true;
 

@@ -36,7 +36,8 @@ public enum GameStates
 	TimeTrial6,
 	VictorGame,
 	SinglePlayer,
-	Loading
+	Loading,
+	ActionScreen
 }
 /// <summary>
 /// Class to manage the game states

@@ -46,7 +46,7 @@ public class OptionsManager : Singleton<OptionsManager>
 
     public OptionsData LoadOptions()
     {
-        if (SaveSystem.FileExist())
+        if (SaveSystem.FileExist(-2))
         {
             return SaveSystem.LoadOptionData<OptionsData>("OptionsData");
         }
@@ -247,7 +247,7 @@ public class OptionsManager : Singleton<OptionsManager>
     public void SetResolution(int value)
     {
         //if there is no file we want to store the current monitor resolution
-        if (!SaveSystem.FileExist())
+        if (!SaveSystem.FileExist(-2))
         {
             var screenRes = new Vector2Int(Screen.currentResolution.width, Screen.currentResolution.height);
 

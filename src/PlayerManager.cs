@@ -301,7 +301,7 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
 
     public void OnClientDisconnected(ulong clientID)
     {
-        EOSLobby.Instance.ConnectionLost();
+        EOSLobby.Instance.ConnectionLost((int)Epic.OnlineServices.Result.NoConnection);
 
         StopCoroutine(CheckNetworkConnectivityEnumerator);
         StopCoroutine(CheckNetworkConnectivityPeriodicallyEnumerator);

@@ -22,7 +22,7 @@ namespace UIControllers
         {
             base.Enter();
             //PlayEndCredits based on gamemode.
-            if (StaticInstance<GameManager>.Instance.GameMode == GameMode.MULTI)
+            if (StaticInstance<GameManager>.Instance.GameMode == GameModes.Cooperative)
             {
                 // Any mode other than MULTI gets the single-player timeline.
                 _multiPlayerTimeline.Play();

@@ -14,6 +14,9 @@ namespace UnityEngine
         public static float Abs(float f) => MathF.Abs(f);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
+        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
+        public static float Exp(float f) => MathF.Exp(f);
+        public static float Max(float a, float b) => MathF.Max(a, b);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);

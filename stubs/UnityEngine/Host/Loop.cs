@@ -36,21 +36,17 @@ namespace UnityHost
         /// <summary>Every line that Debug wrote, as "Level: message".</summary>
         public static IReadOnlyList<string> Log => _log;
 
-        /// <summary>When set, each log line is also written to the console.</summary>
-        public static bool Echo { get; set; }
-
         internal static void Write(string level, object message)
         {
-            string line = $"{level}: {message}";
-            _log.Add(line);
-            if (Echo) Console.WriteLine(line);
+            _log.Add($"{level}: {message}");
         }
 
         #region Host
         /// <summary>Opens the first scene of the build, as the player does at start.</summary>
         public static void Open(string scene) => SceneManager.LoadScene(scene);
 
-        /// <summary>One frame: Start, Update, coroutines, LateUpdate, end of frame, destruction.</summary>
+        /// <summary>One frame: Start, FixedUpdate (one physics step a frame), Update, coroutines, LateUpdate,
+        /// end of frame, destruction.</summary>
         public static void Step(float deltaTime = FrameTime)
         {
             _frame++;
@@ -67,6 +63,7 @@ namespace UnityHost
             }
             foreach (MonoBehaviour b in Running())
                 if (b.isActiveAndEnabled && _started.Add(b)) Send(b, "Start");
+            foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled && _started.Contains(b)) Send(b, "FixedUpdate");
             foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled && _started.Contains(b)) Send(b, "Update");
             ResumeCoroutines(c => c.Waiting is not WaitForEndOfFrame);
             foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled && _started.Contains(b)) Send(b, "LateUpdate");

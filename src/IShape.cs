@@ -1,0 +1,6 @@
+/// <summary>
+/// A shape kept by BuildingBlocks through [SerializeReference].
+/// </summary>
+public interface IShape
+{
+}

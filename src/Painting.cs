@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Painting
+{
+    public Sprite sprite;
+    public string Author;
+}

@@ -1,0 +1,65 @@
+// The host's side of the engine modules' stand-ins (not a Unity API): what tests and the start set or read that src never calls.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.Playables;
+
+namespace UnityHost
+{
+    public static class RenderingHost
+    {
+        /// <summary>A material asset, as the scene would reference it.</summary>
+        public static Material NewMaterial(string name) => new Material { name = name };
+
+        /// <summary>The float (or int) last set under that name; null when none was.</summary>
+        public static float? GetFloat(Material material, string name) =>
+            material.Floats.TryGetValue(name, out float value) ? value : null;
+
+        public static Texture GetTexture(Material material, string name) =>
+            material.Textures.TryGetValue(name, out Texture value) ? value : null;
+
+        public static Color[] GetPixels(Texture2DArray array, int layer) => (Color[])array.Layers[layer].Clone();
+
+        /// <summary>The renderer comes into or leaves a camera's view; its scripts get
+        /// OnBecameVisible or OnBecameInvisible, as Unity sends them.</summary>
+        public static void SetVisible(Renderer renderer, bool visible)
+        {
+            if (renderer._visible == visible) return;
+            renderer._visible = visible;
+            renderer.gameObject.SendMessage(visible ? "OnBecameVisible" : "OnBecameInvisible");
+        }
+
+        public static bool IsPlaying(ParticleSystem particles) => particles._playing;
+
+        /// <summary>The parameter last set on the animator (an int or a float); null when none was.</summary>
+        public static object GetParameter(Animator animator, string name) =>
+            animator.Parameters.TryGetValue(name, out object value) ? value : null;
+
+        public static AnimationCurve Curve(params (float time, float value)[] keys) =>
+            new AnimationCurve { Keys = keys.OrderBy(k => k.time).ToArray() };
+
+        public static Gradient Gradient(params (float time, Color color)[] keys) =>
+            new Gradient { Keys = keys.OrderBy(k => k.time).ToArray() };
+    }
+
+    public static class PlayablesHost
+    {
+        /// <summary>The length of the director's timeline asset, in seconds.</summary>
+        public static void SetDuration(PlayableDirector director, double seconds) => director.duration = seconds;
+
+        public static bool IsPlaying(PlayableDirector director) => director.IsPlaying;
+    }
+
+    public static class InputHost
+    {
+        /// <summary>Whether a key or button is held (Input.anyKey); false again after Quit.</summary>
+        public static bool AnyKey { get => Input.anyKey; set => Input.anyKey = value; }
+
+        /// <summary>An input actions asset with one action map per array of bindings.</summary>
+        public static InputActionAsset NewActionAsset(params InputBinding[][] maps) => new InputActionAsset
+        {
+            name = "InputActions",
+            Maps = maps.Select(b => new InputActionMap { Bindings = (InputBinding[])b.Clone() }).ToArray(),
+        };
+    }
+}
