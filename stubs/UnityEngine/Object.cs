@@ -114,7 +114,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)))
-                        && !f.IsNotSerialized && !f.IsInitOnly;
+                        && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly;
                     if (!serialized) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
