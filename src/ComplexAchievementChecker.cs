@@ -95,6 +95,9 @@ public class ComplexAchievementChecker : MonoBehaviour
 		{
 			SaveSystem.SaveData("NPCsSingleTalked", _npcSingle);
 		}
+		// The save slots show the pair's height in each mode: "Height0" co-op, "Height1" single player.
+		if (_bread != null)
+			SaveSystem.SaveData("Height" + StaticInstance<GameManager>.Instance.GameMode, Mathf.RoundToInt((_bread.transform.position.y + _fred.transform.position.y) / 2).ToString());
 	}
 
 	public void NPCTalked(MultiplayerNPCs npc, SingleplayerNPCs npcSingpleplayer)

@@ -88,6 +88,7 @@ public class EOSLobby : MonoBehaviour
         SceneManager.sceneLoaded += OnSceneLoaded;
 
         StaticInstance<UIManager>.Instance.UICancelDown += CancelConnection;
+        StaticInstance<GameManager>.Instance.OnGameStateChange.AddListener(ChangeNameDisplayWithGameState);
 
         _transportManager = EOSManager.Instance.GetOrCreateManager<EOSTransportManager>();
         _lobbyManager = EOSManager.Instance.GetOrCreateManager<EOSLobbyManager>();

@@ -101,17 +101,15 @@ public class EOSLoginController : MonoBehaviour
         {
             print("Creating new connect user");
             // An InvalidUser result means no connect user exists for this external account yet, so
-            // one is created from the continuance token. No login is retried afterwards, and the
-            // error path below still runs.
+            // one is created from the continuance token, which logs it in. The creation's result is
+            // handed on as the login's result.
             EOSManager.Instance.CreateConnectUserWithContinuanceToken(loginCallbackInfo.ContinuanceToken, createUserCallbackInfo =>
             {
-                if (createUserCallbackInfo.ResultCode == Result.Success)
-                {
-                    Debug.Log("here");
-                    return;
-                }
-                Debug.LogError("Failed to create user with continuance token");
+                if (createUserCallbackInfo.ResultCode != Result.Success)
+                    Debug.LogError("Failed to create user with continuance token");
+                StartLoginWithLoginTypeAndTokenCallback(new LoginCallbackInfo { ResultCode = createUserCallbackInfo.ResultCode });
             });
+            return;
         }
         else if(loginCallbackInfo.ResultCode == Result.ConnectExternalTokenValidationFailed)
         {
@@ -122,8 +120,8 @@ public class EOSLoginController : MonoBehaviour
             Debug.LogError($"Error logging in. [{loginCallbackInfo.ResultCode.ToString()}]");
         }
 
-        // Every non-success result, including InvalidUser and MFA, shows the error for three
-        // seconds and then raises LoginFailed.
+        // Every other non-success result, including MFA, shows the error for three seconds and
+        // then raises LoginFailed.
         if (loginCallbackInfo.ResultCode != Result.Success)
         {
             Debug.LogError("Failed to login");

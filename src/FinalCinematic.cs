@@ -53,8 +53,8 @@ public class FinalCinematic : MonoBehaviour
 
         // Either the run or the total timer qualifies. For example, a run at 1h59m passes even if
         // the total is 3h.
-        if (StaticInstance<Timer>.Instance.RunTimer.Hours < 2 ||
-            StaticInstance<Timer>.Instance.TotalTimer.Hours < 2)
+        if (StaticInstance<Timer>.Instance.RunTimer.TotalHours < 2 ||
+            StaticInstance<Timer>.Instance.TotalTimer.TotalHours < 2)
         {
             if (!StaticInstance<CollectablesManager>.Instance.HasAchievement(Achievements.CompleteGame2H))
             {
@@ -64,8 +64,8 @@ public class FinalCinematic : MonoBehaviour
         }
 
         // Both hours and minutes must be low. 0h29m passes; 0h45m and 1h10m fail.
-        if (StaticInstance<Timer>.Instance.RunTimer.Hours < 1 && StaticInstance<Timer>.Instance.RunTimer.Minutes < 30 ||
-            StaticInstance<Timer>.Instance.TotalTimer.Hours < 1 && StaticInstance<Timer>.Instance.TotalTimer.Minutes < 30)
+        if (StaticInstance<Timer>.Instance.RunTimer.TotalHours < 1 && StaticInstance<Timer>.Instance.RunTimer.TotalMinutes < 30 ||
+            StaticInstance<Timer>.Instance.TotalTimer.TotalHours < 1 && StaticInstance<Timer>.Instance.TotalTimer.TotalMinutes < 30)
         {
             if (!StaticInstance<CollectablesManager>.Instance.HasAchievement(Achievements.Speedrun2))
             {
@@ -172,6 +172,7 @@ public class FinalCinematic : MonoBehaviour
 
 				if (normalizeTimerBread >= 1)
 				{
+					Bread.Instance.Penguin.enabled = true;
 					Bread.Instance.Penguin.SetAnimation("Idle");
 
 					breadArrived = true;

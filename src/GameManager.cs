@@ -176,6 +176,10 @@ public class GameManager : Singleton<GameManager>
 			case "Achievements": state = GameStates.Achievements; break;
 			case "Credits": state = GameStates.Credits; break;
 			case "PauseTimeTrial": state = GameStates.PauseTimeTrial; break;
+			case "TimeTrial1": case "TimeTrial2": case "TimeTrial3":
+			case "TimeTrial4": case "TimeTrial5": case "TimeTrial6": state = GameStates.TimeTrial; break;
+			case "BellHouse": state = GameStates.BellHouse; break;
+			case "Laboratory": state = GameStates.Laboratory; break;
 		}
 
 		return state;
@@ -200,6 +204,9 @@ public class GameManager : Singleton<GameManager>
 		if (_currentState == newState) return;
 		_prevState = _currentState;
 		_currentState = newState;
+		// The scene being played is kept in the save, so that resuming (LoadSavedScene) returns to it.
+		if (newState == GameStates.Game || newState == GameStates.BellHouse || newState == GameStates.Laboratory)
+			SaveSystem.SaveData("SavedScene", newState);
 		OnGameStateChange?.Invoke(newState);
         // Event listeners run before the UI manager is told of the change.
         UIManager.Instance.ChangeUIState(_prevState, _currentState);

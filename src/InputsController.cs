@@ -85,6 +85,6 @@ public class InputsController : MonoBehaviour
     {
         Debug.Log("ResetControls");
         StaticInstance<ControllerManager>.Instance.ResetControls();
-        SetPlayer(_currentPlayer, _controllerType, _keys);
+        SetPlayer(_currentPlayer, _controllerType, _currentPlayer == 3 ? _uiKeys : _keys);
     }
 }

@@ -60,6 +60,8 @@ public class Mill : ElectricObject
         _originalRotation = transform.rotation;
         // Frame rate 0 holds the tilemap's animated tiles still.
         _millTileMap.animationFrameRate = 0;
+        Pause.Instance.onGamePaused.AddListener(GamePaused);
+        Pause.Instance.onGameResumed.AddListener(GameResumed);
         
         if (!_workOnAwake) return;
             
@@ -176,13 +178,13 @@ public class Mill : ElectricObject
                 _onCD = true;
                 ElectricObjectFinishedMovement?.Invoke();
                 
+                // Clients leave the final pose to the host.
+                if (!NetworkSingleton<PlayerManager>.Instance.IsOnline.Value || Unity.Netcode.NetworkManager.Singleton.IsHost)
+                    transform.rotation = Quaternion.Euler(0, 0, yRot);
                 // Next target is read from the actual transform; eulerAngles is 0–360, so the
                 // target may exceed 360 and Lerp still moves by exactly _angle.
                 _initialRotation = transform.rotation.eulerAngles.z;
                 finalRotation = transform.rotation.eulerAngles.z + _angle;
-                // Clients leave the final pose to the host.
-                if (!NetworkSingleton<PlayerManager>.Instance.IsOnline.Value || Unity.Netcode.NetworkManager.Singleton.IsHost)
-                    transform.rotation = Quaternion.Euler(0, 0, yRot);
 
                 _wasRotating = false;
                 if (_hasToStop) _hasElectricity = false;

@@ -172,9 +172,12 @@ public class PenguinActionsController : NetworkBehaviour
 
     #region Movement
 
+    /// <summary>
+    /// JumpEnabled alone decides: an action that only stops the movement (Anchor) leaves jumping on.
+    /// </summary>
     public void Jump()
     {
-        if (JumpEnabled && _mobile)
+        if (JumpEnabled)
             SendPlayerMakerEvent("Jump");
     }
 

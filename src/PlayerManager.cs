@@ -272,6 +272,7 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
     [ClientRpc]
     private void CheckHostPingClientRPC()
     {
+        if (IsHost) return;
         CheckHostPingServerRPC();
     }
 
@@ -602,7 +603,7 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
     public void LoadClientRunTimeServerRPC()
     {
         var value = SaveSystem.LoadData<long>("RunTimer");
-        if(Timer.Instance.LoadClientRunTimer)
+        if(!Timer.Instance.LoadClientRunTimer)
         {
             value = 0;
         }
@@ -675,7 +676,7 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
     [ServerRpc(RequireOwnership = false)]
     public void LoadClientDLCTimeLineShownServerRPC()
     {
-        if (SaveSystem.KeyExist("GameJustCompleted"))
+        if (SaveSystem.KeyExist("DLCTimeLineShown"))
         {
             SetDLCTimeLineShownClientRPC(SaveSystem.LoadData<bool>("DLCTimeLineShown"));
         }

@@ -25,14 +25,11 @@ public class SeasonalEvents : MonoBehaviour
             int finishYear = DateTime.Today.Year;
 
             // Handles windows that cross the new year. For Dec 20 to Jan 6 checked on Jan 3, the
-            // start moves to last year's Dec 20.
-            if (eventInfo.StartDate.y == 12)
+            // start moves to last year's Dec 20; checked in December, the finish moves to next year.
+            if (eventInfo.StartDate.y > eventInfo.FinishDate.y)
             {
-                if (DateTime.Today.Month == 1) startYear--;
-            }
-            if (eventInfo.FinishDate.y == 1)
-            {
-                if (DateTime.Today.Month == 12) finishYear++;
+                if (DateTime.Today.Month <= eventInfo.FinishDate.y) startYear--;
+                else finishYear++;
             }
 
             DateTime starDate = new DateTime(startYear, eventInfo.StartDate.y, eventInfo.StartDate.x);

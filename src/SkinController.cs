@@ -100,7 +100,8 @@ public class SkinController : MonoBehaviour
 
     private void LoadSkinEquiped()
     {
-        _selectedSkin = SaveSystem.LoadData<int>(this.transform.parent.name + "_skinSelected");
+        string key = this.transform.parent.name + "_skinSelected";
+        _selectedSkin = SaveSystem.KeyExist(key) ? SaveSystem.LoadData<int>(key) : -1;
 
         ChangeSkin(_selectedSkin, _penguinID);
     }

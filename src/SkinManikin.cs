@@ -42,9 +42,9 @@ public class SkinManikin : Manikin
             _skinSprite[0].enabled = true;
         }
 
-        if (SaveSystem.KeyExist(this.gameObject.name + "_SkinEquiped"))
+        if (SaveSystem.KeyExist(this.gameObject.name + "_SkinEquiped1"))
         {
-            _skinEquiped[1] = SaveSystem.LoadData<bool>(this.gameObject.name + "_SkinEquiped");
+            _skinEquiped[1] = SaveSystem.LoadData<bool>(this.gameObject.name + "_SkinEquiped1");
             _skinSprite[1].enabled = !_skinEquiped[1];
         }
         else
@@ -56,7 +56,7 @@ public class SkinManikin : Manikin
     protected override void SaveManekin()
     {
         SaveSystem.SaveData<bool>(this.gameObject.name + "_SkinEquiped", _skinEquiped[0]);
-        SaveSystem.SaveData<bool>(this.gameObject.name + "_SkinEquiped", _skinEquiped[1]);
+        SaveSystem.SaveData<bool>(this.gameObject.name + "_SkinEquiped1", _skinEquiped[1]);
     }
 
     /// <summary>

@@ -181,6 +181,10 @@ public class WindController : NetworkBehaviour
     [ClientRpc]
     private void StartWindClientRPC()
     {
+        // The host already started the wind locally in WindCicle.
+        if (IsHost)
+            return;
+
         _windBlowing = true;
 
         if (_windVisual)
@@ -195,6 +199,10 @@ public class WindController : NetworkBehaviour
     [ClientRpc]
     private void StopWindClientRPC()
     {
+        // The host already stopped the wind locally in WindCicle.
+        if (IsHost)
+            return;
+
         WindStoped?.Invoke();
         _windBlowing = false;
 

@@ -322,34 +322,30 @@ namespace UIControllers
         // Reads flags and displays UI notifications
         void ShowNotifications()
         {
-            // Completion achievements show only while GameJustCompleted is still set. Each flag is
-            // cleared after use so it shows once.
-            if (StaticInstance<GameManager>.Instance.GameJustCompleted)
+            // Each completion flag is cleared after use, so it shows once.
+            if (StaticInstance<GameManager>.Instance.GameMode==0 && StaticInstance<GameManager>.Instance.MultiPlayerCompleted)
             {
-                 if (StaticInstance<GameManager>.Instance.GameMode==0 && StaticInstance<GameManager>.Instance.MultiPlayerCompleted)
-                 {
-                     StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.FinishMulty);
-                     StaticInstance<CollectablesManager>.Instance.UnlockMusic(Music.Remix1, true);
-                     StaticInstance<GameManager>.Instance.MultiPlayerCompleted = false;
-                 }
+                StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.FinishMulty);
+                StaticInstance<CollectablesManager>.Instance.UnlockMusic(Music.Remix1, true);
+                StaticInstance<GameManager>.Instance.MultiPlayerCompleted = false;
+            }
 
-                 if (StaticInstance<GameManager>.Instance.GameMode==1 && StaticInstance<GameManager>.Instance.SinglePlayerCompleted)
-                 {
-                     StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.FinishSingle);
-                     StaticInstance<CollectablesManager>.Instance.UnlockMusic(Music.Remix1, true);
-                     StaticInstance<GameManager>.Instance.SinglePlayerCompleted = false;
-                 }
-                 if (StaticInstance<GameManager>.Instance.CompletedUnder2Hours)
-                 {
-                     StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.CompleteGame2H);
-                     StaticInstance<GameManager>.Instance.CompletedUnder2Hours = false;
-                 }
+            if (StaticInstance<GameManager>.Instance.GameMode==1 && StaticInstance<GameManager>.Instance.SinglePlayerCompleted)
+            {
+                StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.FinishSingle);
+                StaticInstance<CollectablesManager>.Instance.UnlockMusic(Music.Remix1, true);
+                StaticInstance<GameManager>.Instance.SinglePlayerCompleted = false;
+            }
+            if (StaticInstance<GameManager>.Instance.CompletedUnder2Hours)
+            {
+                StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.CompleteGame2H);
+                StaticInstance<GameManager>.Instance.CompletedUnder2Hours = false;
+            }
 
-                 if (StaticInstance<GameManager>.Instance.CompletedUnder30min)
-                 {
-                     StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.Speedrun2);
-                     StaticInstance<GameManager>.Instance.CompletedUnder30min = false;
-                 }
+            if (StaticInstance<GameManager>.Instance.CompletedUnder30min)
+            {
+                StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.Speedrun2);
+                StaticInstance<GameManager>.Instance.CompletedUnder30min = false;
             }
 
             if (StaticInstance<CollectablesManager>.Instance._showNewTimeTrialNotification)

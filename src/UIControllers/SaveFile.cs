@@ -66,7 +66,6 @@ namespace UIControllers
 
         public void DeleteFile()
         {
-            _fileExists = false;
             _deleteFile.SetActive(true);
             _fileObject.SetActive(false);
             // Controller and keyboard focus starts on the cancel option of the delete prompt.
@@ -83,6 +82,8 @@ namespace UIControllers
             _eventSystem.SetSelectedGameObject(_button);
             if (value)
             {
+                _fileExists = false;
+                _speedrunMode = false;
                 _emptyFileObject.SetActive(true);
                 SaveSystem.DeleteSaveFile(_fileID);
             }

@@ -41,10 +41,12 @@ namespace UnityHost
         }
 
         /// <summary>Gives the player an action element map with that id (the id the FSM actions name), binding
-        /// the action on that controller type; as first given, it is also the player's default.</summary>
-        public static ActionElementMap AddElementMap(int playerId, int id, ControllerType type = ControllerType.Keyboard, int actionId = 0)
+        /// the action on that controller type to the element that setup gives it; as first given, it is also the player's default.</summary>
+        public static ActionElementMap AddElementMap(int playerId, int id, ControllerType type = ControllerType.Keyboard, int actionId = 0,
+            System.Action<ActionElementMap> setup = null)
         {
             var map = new ActionElementMap(id) { ControllerType = type, ActionId = actionId };
+            setup?.Invoke(map);
             Player.MapHelper maps = ReInput.players.GetPlayer(playerId).controllers.maps;
             maps.ElementMaps.Add(map);
             maps.Defaults.Add(map.Copy());

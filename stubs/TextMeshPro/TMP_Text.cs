@@ -28,7 +28,9 @@ namespace TMPro
 
         /// <summary>Lays the text out in one line: character i is the unit quad from x = i to i + 1,
         /// its four vertices at vertexIndex 4 * i in mesh 0; white space is not visible.</summary>
-        internal TMP_TextInfo(string text, Color32 color, Mesh mesh)
+        internal TMP_TextInfo(string text, Color32 color, Mesh mesh) => Layout(text, color, mesh);
+
+        internal void Layout(string text, Color32 color, Mesh mesh)
         {
             int count = text.Length;
             var mesh0 = new TMP_MeshInfo { mesh = mesh, vertices = new Vector3[count * 4], colors32 = new Color32[count * 4] };
@@ -67,12 +69,13 @@ namespace TMPro
             }
         }
 
-        /// <summary>Lays the text out again, dropping any edits made to the vertices and colours.</summary>
+        /// <summary>Lays the text out again into the same textInfo, dropping any edits made to the vertices and colours.</summary>
         public void ForceMeshUpdate()
         {
             _laidOut = text;
             _laidOutColor = color;
-            _textInfo = new TMP_TextInfo(text ?? "", color, _mesh ??= new Mesh());
+            if (_textInfo == null) _textInfo = new TMP_TextInfo(text ?? "", color, _mesh ??= new Mesh());
+            else _textInfo.Layout(text ?? "", color, _mesh);
         }
 
         /// <summary>Nothing is drawn: the edited arrays in textInfo are the result.</summary>

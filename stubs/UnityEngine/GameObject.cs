@@ -50,9 +50,22 @@ namespace UnityEngine
 
         internal Component AddComponentSilently(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, nonPublic: true);
+            var c = (Component)Create(type);
             c.Attach(this);
             Components.Add(c);
+            return c;
+        }
+
+        /// <summary>Unity also makes a component whose class declares only constructors with parameters:
+        /// then the constructors of its bases run, not its own.</summary>
+        static object Create(Type type)
+        {
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            if (type.GetConstructor(all, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(type, nonPublic: true);
+            object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            Type t = type.BaseType;
+            while (t.GetConstructor(all, null, Type.EmptyTypes, null) == null) t = t.BaseType;
+            t.GetConstructor(all, null, Type.EmptyTypes, null).Invoke(c, null);
             return c;
         }
 

@@ -1,4 +1,5 @@
 // The host's side of the engine modules' stand-ins (not a Unity API): what tests and the start set or read that src never calls.
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -40,6 +41,21 @@ namespace UnityHost
 
         public static Gradient Gradient(params (float time, Color color)[] keys) =>
             new Gradient { Keys = keys.OrderBy(k => k.time).ToArray() };
+    }
+
+    public static class PhysicsHost
+    {
+        /// <summary>How the physics world answers a 2D raycast (origin, direction, distance, layer mask): the
+        /// collider hit with the point and distance, or null for no hit. Cleared on Quit.</summary>
+        public static Func<Vector2, Vector2, float, int, (Collider2D collider, Vector2 point, float distance)?> Raycast
+        {
+            set => Physics2D.Caster = value == null ? null : (o, d, l, m) =>
+                value(o, d, l, m) is { } hit ? new RaycastHit2D(hit.collider, hit.point, hit.distance) : default;
+        }
+
+        /// <summary>Whether Physics2D.IgnoreCollision last left these two colliders passing through each other.</summary>
+        public static bool IsIgnored(Collider2D a, Collider2D b) =>
+            Physics2D.Ignored.Contains((a, b)) || Physics2D.Ignored.Contains((b, a));
     }
 
     public static class PlayablesHost

@@ -51,6 +51,12 @@ namespace UnityEngine
 
         internal virtual void DestroyNow() { _destroyed = true; }
 
+        /// <summary>At once, as editor code must destroy.</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj) obj.DestroyNow();
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

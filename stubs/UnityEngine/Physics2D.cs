@@ -1,12 +1,30 @@
-// Stand-in for UnityEngine's 2D physics: bodies, colliders and joints keep their values; there is no physics world, so queries find nothing.
+// Stand-in for UnityEngine's 2D physics: bodies, colliders and joints keep their values; there is no physics world, so queries find only what the host answers (UnityHost.PhysicsHost).
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public static class Physics2D
     {
-        /// <summary>No physics world is simulated: nothing is ever hit.</summary>
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default;
+        internal static Func<Vector2, Vector2, float, int, RaycastHit2D> Caster;
+        internal static readonly HashSet<(Collider2D, Collider2D)> Ignored = new HashSet<(Collider2D, Collider2D)>();
 
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true) { }
+        static Physics2D()
+        {
+            UnityHost.Loop.Resetting += () => { Caster = null; Ignored.Clear(); };
+        }
+
+        /// <summary>No physics world is simulated: the hit is what the host answers, or nothing.</summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) =>
+            Caster?.Invoke(origin, direction, distance, layerMask) ?? default;
+
+        /// <summary>Kept as pairs, so the host can tell which colliders pass through each other.</summary>
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
+        {
+            Ignored.Remove((collider2, collider1));
+            if (ignore) Ignored.Add((collider1, collider2));
+            else Ignored.Remove((collider1, collider2));
+        }
     }
 
     public struct RaycastHit2D
@@ -14,6 +32,13 @@ namespace UnityEngine
         Collider2D _collider;
         Vector2 _point;
         float _distance;
+
+        internal RaycastHit2D(Collider2D collider, Vector2 point, float distance)
+        {
+            _collider = collider;
+            _point = point;
+            _distance = distance;
+        }
 
         public Vector2 point => _point;
         public float distance => _distance;

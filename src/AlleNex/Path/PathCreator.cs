@@ -80,6 +80,11 @@ namespace AlleNex.Path
 
         private void DeleteAllPoints()
         {
+            // From the end, so each control point goes before the anchor that parents it.
+            for (int i = Path.NumPoints - 1; i >= 0; i--)
+            {
+                DeleteAndUnsubscribe(i);
+            }
         }
 
         private void SetPathClosed(bool value)
@@ -133,6 +138,7 @@ namespace AlleNex.Path
                 foreach (var point in deletedPoints.Where(point => point.PointTransform != null))
                 {
                     point.Move.RemoveAllListeners();
+                    DestroyImmediate(point.PointTransform.gameObject);
                 }
             }
             PathModified?.Invoke();
@@ -145,14 +151,42 @@ namespace AlleNex.Path
 
         public int GetClosestSegment(Vector3 mousePos, float minDstToSegment)
         {
-            return -1;
+            // Each curve is sampled at 50 steps; -1 means no segment is closer than minDstToSegment.
+            var closestSegment = -1;
+            for (int i = 0; i < Path.NumSegments; i++)
+            {
+                var p = Path.GetPointsPositionsInSegment(i);
+                for (int step = 0; step <= 50; step++)
+                {
+                    float dst = Vector3.Distance(mousePos, BezierCurve.EvaluateCubic(p[0], p[1], p[2], p[3], step / 50f));
+                    if (dst < minDstToSegment)
+                    {
+                        minDstToSegment = dst;
+                        closestSegment = i;
+                    }
+                }
+            }
+
+            return closestSegment;
         }
         #endregion
 
         #region Private Methods
         private Point[] GeneratePointsAndSubscribe(int index, int count, Transform parent = null)
         {
-            return null;
+            var points = new Point[count];
+            for (int i = 0; i < count; i++)
+            {
+                var pointObject = new GameObject($"Point {index + i}");
+                pointObject.transform.parent = parent;
+                // ALIGNED matches the controller's default anchor type, so no change is reported at start.
+                points[i] = new Point(pointObject.transform, index + i, AnchorType.ALIGNED);
+                points[i].Move.AddListener(PointMoved);
+                points[i].ChangedAnchorType.AddListener(AnchorTypeChanged);
+                pointObject.AddComponent<PathPointController>().Point = points[i];
+            }
+
+            return points;
         }
 
         private void AnchorTypeChanged(int index, AnchorType anchorType)
@@ -162,6 +196,9 @@ namespace AlleNex.Path
 
         private void DeleteAndUnsubscribe(int index)
         {
+            Path[index].Move.RemoveAllListeners();
+            Path[index].ChangedAnchorType.RemoveAllListeners();
+            DestroyImmediate(Path[index].PointTransform.gameObject);
         }
         #endregion
 

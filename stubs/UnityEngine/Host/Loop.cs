@@ -43,7 +43,7 @@ namespace UnityHost
 
         #region Host
         /// <summary>Opens the first scene of the build, as the player does at start.</summary>
-        public static void Open(string scene) => SceneManager.LoadScene(scene);
+        public static void Open(string scene) => SceneManager.Load(scene, LoadSceneMode.Single);
 
         /// <summary>One frame: Start, FixedUpdate (one physics step a frame), Update, coroutines, LateUpdate,
         /// end of frame, destruction.</summary>
@@ -105,7 +105,9 @@ namespace UnityHost
         {
             QuitRequested = false;
             foreach (MonoBehaviour b in Running(includeDisabled: true)) Send(b, "OnApplicationQuit");
-            foreach (GameObject go in Objects.ToList()) if (go && go.transform.parent == null) go.DestroyNow();
+            // An OnDestroy may make an object (a singleton's Instance asked for): it goes too, so no test inherits it.
+            for (int round = 0; round < 10 && Objects.Any(go => go && go.transform.parent == null); round++)
+                foreach (GameObject go in Objects.ToList()) if (go && go.transform.parent == null) go.DestroyNow();
             Objects.Clear();
             PendingDestroy.Clear();
             _timedDestroy.Clear();

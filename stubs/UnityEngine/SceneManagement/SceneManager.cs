@@ -47,7 +47,8 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => Load(name, mode);
+        /// <summary>As in Unity, the scene loads on the next frame, not at once.</summary>
+        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(name, mode);
 
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) =>
             UnityHost.Loop.Schedule(new AsyncOperation { Work = () => Load(name, mode) });
@@ -55,7 +56,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation UnloadSceneAsync(string name) =>
             UnityHost.Loop.Schedule(new AsyncOperation { Work = () => Unload(name) });
 
-        static void Load(string name, LoadSceneMode mode)
+        internal static void Load(string name, LoadSceneMode mode)
         {
             if (mode == LoadSceneMode.Single)
                 foreach (string open in Loaded.ToList()) Unload(open);

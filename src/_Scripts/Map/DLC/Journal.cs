@@ -92,7 +92,7 @@ namespace _Scripts.Map.DLC
             if (_playersInRange > 0)
                 _playersInRange--;
             
-            _interactSprite.SetActive(false);
+            _interactSprite.SetActive(_playersInRange > 0);
         }
         #endregion
     }
