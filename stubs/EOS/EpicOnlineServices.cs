@@ -109,7 +109,6 @@ namespace Epic.OnlineServices.Connect
     {
         /// <summary>The Connect user logged in in this process, if any.</summary>
         internal ProductUserId LoggedIn;
-        internal readonly Dictionary<ulong, OnAuthExpirationCallback> ExpirationHandlers = new Dictionary<ulong, OnAuthExpirationCallback>();
         ulong _nextHandle = 1;
 
         internal ConnectInterface() { }
@@ -117,15 +116,10 @@ namespace Epic.OnlineServices.Connect
         public LoginStatus GetLoginStatus(ProductUserId localUserId) =>
             localUserId != null && localUserId == LoggedIn ? LoginStatus.LoggedIn : LoginStatus.NotLoggedIn;
 
-        /// <summary>The handlers run when the host expires the Connect login (UnityHost.EosHost.ExpireConnectLogin).</summary>
-        public ulong AddNotifyAuthExpiration(ref AddNotifyAuthExpirationOptions options, object clientData, OnAuthExpirationCallback notification)
-        {
-            ulong handle = _nextHandle++;
-            ExpirationHandlers[handle] = notification;
-            return handle;
-        }
+        /// <summary>A Connect login made in this process does not expire, so no notice is ever raised.</summary>
+        public ulong AddNotifyAuthExpiration(ref AddNotifyAuthExpirationOptions options, object clientData, OnAuthExpirationCallback notification) => _nextHandle++;
 
-        public void RemoveNotifyAuthExpiration(ulong handle) => ExpirationHandlers.Remove(handle);
+        public void RemoveNotifyAuthExpiration(ulong handle) { }
     }
 }
 

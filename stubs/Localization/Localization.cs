@@ -9,7 +9,6 @@ namespace UnityEngine.Localization
     [Serializable]
     public class LocalizedString
     {
-        public string TableReference;
         public string TableEntryReference;
         internal readonly Dictionary<string, IVariable> Variables = new Dictionary<string, IVariable>();
 

@@ -1,4 +1,4 @@
-// Host side of the Unity.Netcode stand-in (not a Netcode API): makes the other peer join or leave.
+// Host side of the Unity.Netcode stand-in (not a Netcode API): makes the other peer join.
 using Unity.Netcode;
 
 namespace UnityHost
@@ -7,8 +7,5 @@ namespace UnityHost
     {
         /// <summary>On a running host: the guest connects (OnClientConnectedCallback(1)).</summary>
         public static void ConnectRemoteClient() => NetworkManager.Singleton.ConnectRemote();
-
-        /// <summary>The other peer leaves: OnClientDisconnectCallback with its id (1 on a host, 0 on a guest).</summary>
-        public static void DisconnectRemote() => NetworkManager.Singleton.DisconnectRemote();
     }
 }

@@ -73,22 +73,6 @@ namespace Unity.Netcode
             _remoteConnected = true;
             OnClientConnectedCallback?.Invoke(GuestId);
         }
-
-        /// <summary>On a host the guest leaves; on a guest the host goes away, which ends the guest's session.</summary>
-        internal void DisconnectRemote()
-        {
-            if (IsServer)
-            {
-                if (!_remoteConnected) return;
-                _remoteConnected = false;
-                OnClientDisconnectCallback?.Invoke(GuestId);
-            }
-            else if (IsClient)
-            {
-                IsClient = false;
-                OnClientDisconnectCallback?.Invoke(HostId);
-            }
-        }
     }
 
     /// <summary>Loads and unloads through UnityEngine.SceneManagement, as the host would for everyone.</summary>

@@ -50,7 +50,7 @@ namespace UnityEngine
         Action<AsyncOperation> _completed;
         internal Action Work;
 
-        public bool isDone { get; private set; }
+        internal bool isDone { get; private set; }
 
         public event Action<AsyncOperation> completed
         {

@@ -16,11 +16,6 @@ namespace UnityHost
         public static float? GetFloat(Material material, string name) =>
             material.Floats.TryGetValue(name, out float value) ? value : null;
 
-        public static Texture GetTexture(Material material, string name) =>
-            material.Textures.TryGetValue(name, out Texture value) ? value : null;
-
-        public static Color[] GetPixels(Texture2DArray array, int layer) => (Color[])array.Layers[layer].Clone();
-
         /// <summary>The renderer comes into or leaves a camera's view; its scripts get
         /// OnBecameVisible or OnBecameInvisible, as Unity sends them.</summary>
         public static void SetVisible(Renderer renderer, bool visible)
@@ -35,12 +30,6 @@ namespace UnityHost
         /// <summary>The parameter last set on the animator (an int or a float); null when none was.</summary>
         public static object GetParameter(Animator animator, string name) =>
             animator.Parameters.TryGetValue(name, out object value) ? value : null;
-
-        public static AnimationCurve Curve(params (float time, float value)[] keys) =>
-            new AnimationCurve { Keys = keys.OrderBy(k => k.time).ToArray() };
-
-        public static Gradient Gradient(params (float time, Color color)[] keys) =>
-            new Gradient { Keys = keys.OrderBy(k => k.time).ToArray() };
     }
 
     public static class PhysicsHost

@@ -12,7 +12,7 @@ namespace UnityHost
 {
     public static class Loop
     {
-        public const float FrameTime = 1f / 60f;
+        internal const float FrameTime = 1f / 60f;
 
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<UnityEngine.Object> PendingDestroy = new List<UnityEngine.Object>();
