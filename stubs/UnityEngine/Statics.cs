@@ -110,9 +110,11 @@ namespace UnityEngine
         public int width, height;
     }
 
-    /// <summary>A 1920x1080 display; the settings the game makes are kept.</summary>
+    /// <summary>A 1920x1080 display; the settings the game makes are kept until the host quits.</summary>
     public static class Screen
     {
+        static Screen() => UnityHost.Loop.Resetting += () => SetResolution(1920, 1080, true);
+
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static Resolution currentResolution => new Resolution { width = 1920, height = 1080 };
