@@ -193,6 +193,7 @@ public class Timer : StaticInstance<Timer>
         _runTime = new TimeSpan(0);
         _currentRunTimer.Stop();
         CollectablesManager.Instance.RemoveAllProgress();
+        CollectablesManager.Instance.SaveCollectables();
         
         if (GameManager.Instance.GameMode == 0)
         {

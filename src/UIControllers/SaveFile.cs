@@ -238,7 +238,7 @@ namespace UIControllers
                 // The timer text and the progress bar may be left unassigned in a variant.
                 if (totalTimer != null)
                 {
-                    totalTimer.text = $"{saveFileData.Hours:00}:{saveFileData.Minutes:00}";
+                    totalTimer.text = $"{(int)saveFileData.TotalHours:00}:{saveFileData.Minutes:00}";
 
                 }
                 multiHeight.text = data.multiHeight + "m";

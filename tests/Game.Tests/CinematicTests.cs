@@ -203,6 +203,34 @@ namespace Game.Tests
             NoExceptions();
         }
 
+        // J28
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ResettingTheRunZeroesItClearsProgressAndReloadsTheGame(bool online)
+        {
+            Boot();
+            if (online && Unity.Netcode.NetworkManager.Singleton.StartHost())
+                NetcodeHost.ConnectRemoteClient();
+            SaveSystem.SaveData("Multiplayer_Saved", true);
+            SaveSystem.SaveData("RunTimer", TimeSpan.FromMinutes(90).Ticks);
+            SaveSystem.SaveData("PhotosCollected", PhotosToCollect.Photo1);
+            SaveSystem.SaveData("MultiSkinsCollected", Skins.SuperHero | Skins.Fish);
+            Play();
+            Assert.Equal((online, PhotosToCollect.Photo1), (PlayerManager.Instance.IsOnline.Value, Collectables.CollectedPhotos()));
+
+            StaticInstance<Timer>.Instance.ResetRun();
+            Loop.Frames(3);
+
+            Assert.Equal(Scenes.VictorGame.ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.True(StaticInstance<Timer>.Instance.RunTimer < TimeSpan.FromSeconds(1));
+            Assert.Equal((PhotosToCollect.None, Skins.SuperHero), (Collectables.CollectedPhotos(), Collectables.CollectedSkins()));
+            Assert.Equal(PhotosToCollect.None, SaveSystem.LoadData<PhotosToCollect>("PhotosCollected"));
+            Assert.Equal(Skins.SuperHero, SaveSystem.LoadData<Skins>("MultiSkinsCollected"));
+            Assert.Equal("Game", LastEvent);
+            NoExceptions();
+        }
+
         // J74
         [Fact]
         public void TheEndingWalksThePenguinsToTheirMarksAndRollsTheCredits()

@@ -465,12 +465,12 @@ namespace Game.Tests
             SaveSystem.SaveGame();
             Save(1, ("PhotosCollected", PhotosToCollect.Photo1 | PhotosToCollect.Photo2 | PhotosToCollect.Photo5),
                 ("AchievementsCompleted", Achievements.FinishMulty | Achievements.AllMisions | Achievements.Mision1 | Achievements.Mision2 | Achievements.Mision3),
-                ("TotalTimer", new TimeSpan(2, 5, 0).Ticks), ("SecretBadge", true), ("IsSpeedrunMode", true));
+                ("TotalTimer", new TimeSpan(26, 5, 0).Ticks), ("SecretBadge", true), ("IsSpeedrunMode", true));
 
             OpenSaveFiles();
 
             var info = Get<SaveFile.SaveFileSceneObjects>(_slots[1], "_selectedFileObjects");
-            Assert.Equal(new[] { "120m", "45m", "3/12", "25%", "02:05" },
+            Assert.Equal(new[] { "120m", "45m", "3/12", "25%", "26:05" },
                 new[] { info.multiHeight, info.singleHeight, info.photosCollected, info.achievements, info.totalTimer }.Select(t => t.text));
             Assert.Equal(new[] { true, true, true, false, false },
                 new[] { info.multiPlayerCompletedBadge, info.allMisionsCompletedBadge, info.noAssitCompletedBadge, info.singlePlayerCompletedBadge, info.gameCompletedBadge }.Select(b => b.activeSelf));
