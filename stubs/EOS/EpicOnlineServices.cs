@@ -7,6 +7,7 @@ namespace Epic.OnlineServices
     {
         Success = 0,
         NoConnection,
+        InvalidParameters,
         InvalidUser,
         AuthMFARequired,
         AuthPinGrantCode,

@@ -16,7 +16,8 @@ namespace PlayEveryWare.EpicOnlineServices
 {
     /// <summary>
     /// One per process. Logins answer on the next frame with this machine's user: Success, unless the
-    /// host made the next login fail (UnityHost.EosHost.FailNextLogin).
+    /// host made the next login fail (UnityHost.EosHost.FailNextLogin) or the login has no credential
+    /// (no exchange code, no Steam ticket), which the SDK refuses as InvalidParameters.
     /// </summary>
     public sealed class EOSManager
     {
@@ -68,7 +69,7 @@ namespace PlayEveryWare.EpicOnlineServices
 
         public void StartLoginWithLoginTypeAndToken(LoginCredentialType type, string id, string token, Action<Epic.OnlineServices.Auth.LoginCallbackInfo> onLogin)
         {
-            Result result = TakeLoginResult();
+            Result result = TakeLoginResult(!string.IsNullOrEmpty(token));
             Later(() =>
             {
                 if (result == Result.Success) _platform.GetAuthInterface().LoggedIn = _localAccount;
@@ -100,9 +101,9 @@ namespace PlayEveryWare.EpicOnlineServices
                 onCreate?.Invoke(new CreateUserCallbackInfo { ResultCode = Result.Success });
             });
 
-        internal void ConnectLogin(Action<Epic.OnlineServices.Connect.LoginCallbackInfo> onLogin)
+        internal void ConnectLogin(Action<Epic.OnlineServices.Connect.LoginCallbackInfo> onLogin, bool credential = true)
         {
-            Result result = TakeLoginResult();
+            Result result = TakeLoginResult(credential);
             Later(() =>
             {
                 if (result == Result.Success) _platform.GetConnectInterface().LoggedIn = _localProductUser;
@@ -114,9 +115,9 @@ namespace PlayEveryWare.EpicOnlineServices
             });
         }
 
-        Result TakeLoginResult()
+        Result TakeLoginResult(bool credential)
         {
-            Result result = NextLoginResult ?? Result.Success;
+            Result result = credential ? NextLoginResult ?? Result.Success : Result.InvalidParameters;
             NextLoginResult = null;
             return result;
         }
@@ -249,9 +250,13 @@ namespace PlayEveryWare.EpicOnlineServices.Samples.Steam
 
         public static SteamManagerEOS Instance => EOSManager.Instance.Steam ??= new SteamManagerEOS();
 
-        public string GetSessionTicket() => Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+        string _ticket;
 
+        /// <summary>A new ticket from the Steam client; none while the client isn't running.</summary>
+        public string GetSessionTicket() => _ticket = Steamworks.SteamClient.Running ? Convert.ToHexString(RandomNumberGenerator.GetBytes(16)) : null;
+
+        /// <summary>Connect login with the last ticket asked for; with none it fails.</summary>
         public void StartConnectLoginWithSteamSessionTicket(Action<Epic.OnlineServices.Connect.LoginCallbackInfo> onLogin) =>
-            EOSManager.Instance.ConnectLogin(onLogin);
+            EOSManager.Instance.ConnectLogin(onLogin, _ticket != null);
     }
 }

@@ -57,5 +57,9 @@ namespace Unity.Netcode
     public class ClientRpcAttribute : Attribute { }
 
     /// <summary>Base of the transports; it carries nothing here.</summary>
-    public abstract class NetworkTransport : UnityEngine.MonoBehaviour { }
+    public abstract class NetworkTransport : UnityEngine.MonoBehaviour
+    {
+        /// <summary>Whether the transport can connect to what it was given.</summary>
+        internal virtual bool StartClient() => true;
+    }
 }

@@ -46,10 +46,13 @@ namespace Unity.Netcode
             return true;
         }
 
-        /// <summary>Joins at once as the guest and raises OnClientConnectedCallback(1); false if already running.</summary>
+        /// <summary>Joins at once as the guest and raises OnClientConnectedCallback(1); false if already
+        /// running or if the transport (the first on this object) can't connect.</summary>
         public bool StartClient()
         {
             if (IsServer || IsClient) return false;
+            NetworkTransport transport = GetComponent<NetworkTransport>();
+            if (transport != null && !transport.StartClient()) return false;
             IsClient = true;
             LocalClientId = GuestId;
             OnClientConnectedCallback?.Invoke(GuestId);

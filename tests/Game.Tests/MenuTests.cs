@@ -390,10 +390,11 @@ namespace Game.Tests
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
+        // Started without the Epic launcher, there is no exchange code: the Epic store's login fails.
         [Theory]
-        [InlineData(ShopSelector.Shops.Steam, false)]
-        [InlineData(ShopSelector.Shops.Epic, true)]
-        public void TheMainMenuResetsTheRunAndSignsInToEpicOnTheEpicStore(ShopSelector.Shops shop, bool signedIn)
+        [InlineData(ShopSelector.Shops.Steam)]
+        [InlineData(ShopSelector.Shops.Epic)]
+        public void TheMainMenuResetsTheRunAndTriesTheEpicLoginOnTheEpicStore(ShopSelector.Shops shop)
         {
             Boot(2);
             Set(ShopSelector.Instance, "_currentShop", shop);
@@ -405,7 +406,8 @@ namespace Game.Tests
 
             GameManager gm = GameManager.Instance;
             Assert.Equal((-1, "MainMenu", GameStates.MainMenu, 1f), (gm.SaveFileSelected, gm.GetCurrentFSMStateName(), gm.CurrentState, Time.timeScale));
-            Assert.Equal(signedIn, EOSLoginController.Instance.CheckIfLoggedIn());
+            Assert.False(EOSLoginController.Instance.CheckIfLoggedIn());
+            Assert.Equal(shop == ShopSelector.Shops.Epic, Loop.Log.Contains("Error: Error logging in. [InvalidParameters]"));
         }
 
         SaveFile[] _slots;

@@ -47,10 +47,11 @@ namespace Game.Tests
             return go;
         }
 
-        /// <summary>The boot scene on that store, with the lobby UI of the persistent scene and the EOS transport.</summary>
+        /// <summary>The boot scene on that store (on Steam, with its client running), with the lobby UI of the persistent scene and the EOS transport.</summary>
         EOSLobby BootLobby(ShopSelector.Shops shop = ShopSelector.Shops.Steam)
         {
             Boot();
+            SteamHost.ClientRunning = shop == ShopSelector.Shops.Steam;
             typeof(ShopSelector).GetField("_currentShop", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ShopSelector.Instance, shop);
             Net.gameObject.AddComponent<EOSTransport>();
             GameObject root = Build("Lobby");
@@ -176,16 +177,18 @@ namespace Game.Tests
             Assert.Equal(succeeds, Net.IsHost);
         }
 
-        // J78
+        // J78: on Steam, signed in means its client runs; on Epic, an Epic login.
         [Theory]
-        [InlineData(ShopSelector.Shops.Steam, false, true)]
+        [InlineData(ShopSelector.Shops.Steam, true, true)]
+        [InlineData(ShopSelector.Shops.Steam, false, false)]
         [InlineData(ShopSelector.Shops.Epic, true, true)]
         [InlineData(ShopSelector.Shops.Epic, false, false)]
         [InlineData(ShopSelector.Shops.GOG, false, false)]
-        public void LoginGoesThroughTheStore(ShopSelector.Shops shop, bool epicSignedIn, bool loggedIn)
+        public void LoginGoesThroughTheStore(ShopSelector.Shops shop, bool storeSignedIn, bool loggedIn)
         {
             BootLobby(shop);
-            if (epicSignedIn)
+            SteamHost.ClientRunning &= storeSignedIn;
+            if (shop == ShopSelector.Shops.Epic && storeSignedIn)
             {
                 EOSManager.Instance.StartLoginWithLoginTypeAndToken(LoginCredentialType.ExchangeCode, null, "launcher", null);
                 Loop.Step();
@@ -197,7 +200,7 @@ namespace Game.Tests
             EOSLoginController.Instance.StartLogin();
             Loop.Seconds(5);
 
-            Assert.Equal((loggedIn ? 1 : 0, 0), (succeeded, failed));
+            Assert.Equal((loggedIn ? 1 : 0, shop == ShopSelector.Shops.Steam && !loggedIn ? 1 : 0), (succeeded, failed));
             Assert.Equal(loggedIn, EOSLoginController.Instance.CheckIfLoggedIn());
         }
 
@@ -382,6 +385,10 @@ namespace Game.Tests
             Button join = Part(root, "Client").AddComponent<Button>();
             Add<NetworkManagerUI>(root, ("_hostButton", Part(root, "Host").AddComponent<Button>()), ("_clientButton", join), ("_ipAdress", address));
             root.SetActive(true);
+
+            UIHost.Click(join);
+            Assert.Contains("Error: Invalid network endpoint: :7777.", Loop.Log);
+            Assert.DoesNotContain("Log: Connected to host successfully", Loop.Log);
 
             address.text = "127.0.0.1";
             UIHost.Click(join);
