@@ -42,6 +42,10 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
 
     [SerializeField] private TMP_Text _pingText;
 
+    // Direct IP: the web service that answers with the caller's public address
+
+    [SerializeField] private string _ipService = "https://icanhazip.com/";
+
     private float _pingSendTime;
 
     private float _totalPingTimer;
@@ -405,7 +409,7 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
     public string GetIP()
     {
         string externalIP;
-        externalIP = new System.Net.WebClient().DownloadString("https://icanhazip.com/");
+        externalIP = new System.Net.WebClient().DownloadString(_ipService);
         externalIP = externalIP.Substring(0, externalIP.Length - 1);
         return externalIP;
     }

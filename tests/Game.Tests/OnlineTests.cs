@@ -373,26 +373,31 @@ namespace Game.Tests
             Assert.Equal("CharacterSelection", GameManager.Instance.GetCurrentFSMStateName());
         }
 
-        // J83: the host's button asks a web service for its address (PlayerManager.GetIP), so only the
-        // client's side runs here, pointed at this machine through the address field.
+        // J83: the host's button asks the address service (here, its replacement on this machine) and
+        // hosts on the answer; the client's button joins the address in the field.
         [Fact]
-        public void DirectIpClientJoinsTheAddressInTheField()
+        public void DirectIpHostsOnItsAnsweredAddressAndTheClientJoinsIt()
         {
             Boot();
+            using var service = new AddressService.AddressServer();
+            typeof(PlayerManager).GetField("_ipService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Players, service.Url);
             UnityTransport transport = Net.gameObject.AddComponent<UnityTransport>();
             GameObject root = Build("NetworkManagerUI");
             var address = Part(root, "IP").AddComponent<TMP_InputField>();
-            Button join = Part(root, "Client").AddComponent<Button>();
-            Add<NetworkManagerUI>(root, ("_hostButton", Part(root, "Host").AddComponent<Button>()), ("_clientButton", join), ("_ipAdress", address));
+            Button host = Part(root, "Host").AddComponent<Button>(), join = Part(root, "Client").AddComponent<Button>();
+            Add<NetworkManagerUI>(root, ("_hostButton", host), ("_clientButton", join), ("_ipAdress", address));
             root.SetActive(true);
 
             UIHost.Click(join);
             Assert.Contains("Error: Invalid network endpoint: :7777.", Loop.Log);
             Assert.DoesNotContain("Log: Connected to host successfully", Loop.Log);
 
-            address.text = "127.0.0.1";
-            UIHost.Click(join);
+            UIHost.Click(host);
+            Assert.Equal(("127.0.0.1", "127.0.0.1", (ushort)7777), (address.text, Get<string>(transport, "Address"), Get<ushort>(transport, "Port")));
+            Assert.True(Net.IsHost);
 
+            Net.Shutdown();
+            UIHost.Click(join);
             Assert.Equal(("127.0.0.1", (ushort)7777), (Get<string>(transport, "Address"), Get<ushort>(transport, "Port")));
             Assert.Equal((1ul, false), (Net.LocalClientId, Net.IsHost));
             Assert.Contains("Log: Connected to host successfully", Loop.Log);
