@@ -74,7 +74,7 @@ public class CameraController : StaticInstance<CameraController>
 
     public Vector2 GetDamping()
     {
-        return _currentDamping;
+        return _damping;
     }
 
     public void SetDamping(Vector2 damping)

@@ -22,6 +22,7 @@ namespace UnityHost
         {
             if (renderer._visible == visible) return;
             renderer._visible = visible;
+            renderer._drawn |= visible;
             renderer.gameObject.SendMessage(visible ? "OnBecameVisible" : "OnBecameInvisible");
         }
 

@@ -12,7 +12,7 @@ namespace UnityEngine
         [SerializeField] bool _enabled = true;
         [SerializeField] Material _sharedMaterial;
         bool _instanced;
-        internal bool _visible = true;
+        internal bool _visible = true, _drawn;
 
         public bool enabled { get => _enabled; set => _enabled = value; }
 

@@ -486,6 +486,7 @@ namespace Game.Tests
             Near(new Vector3(-0.4f, 0f, 0f), _bread.PenguinTransform.position);
             Near(new Vector3(-0.4f, 0f, 0f), _fred.PenguinTransform.position);
             Assert.True(InputOn(_fred) && _bread.GetComponent<SpriteRenderer>().enabled);
+            Assert.Equal(new Vector2(1f, 1f), Get<Vector2>(_camera.GetComponent<CameraController>(), "_currentDamping"));
             NoExceptions();
         }
     }

@@ -244,8 +244,7 @@ namespace Game.Tests
                 ("_millTileMap", go.AddComponent<Tilemap>()), ("visible", go.AddComponent<RotatorioVisible>()), ("_anticipationSound", sound));
             go.SetActive(true);
             Loop.Step();
-            RenderingHost.SetVisible(sprite, false);
-            if (seen) RenderingHost.SetVisible(sprite, true);
+            if (!seen) RenderingHost.SetVisible(sprite, false);
             return mill;
         }
 

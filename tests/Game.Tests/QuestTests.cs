@@ -510,6 +510,7 @@ namespace Game.Tests
             miner.SetActive(true);
             Loop.Step();
             Assert.InRange((float)RenderingHost.GetParameter(animators[1], "Cycle"), 0.2f, 0.4f);
+            Assert.True(rotator.IsVisible);
 
             foreach (bool visible in new[] { false, true })
             {

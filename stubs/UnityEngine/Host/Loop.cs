@@ -20,6 +20,7 @@ namespace UnityHost
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<AsyncOperation> _operations = new List<AsyncOperation>();
         static readonly HashSet<Component> _started = new HashSet<Component>();
+        static readonly List<Renderer> _undrawn = new List<Renderer>();
         static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly List<string> _log = new List<string>();
         static int _frame;
@@ -46,7 +47,7 @@ namespace UnityHost
         public static void Open(string scene) => SceneManager.Load(scene, LoadSceneMode.Single);
 
         /// <summary>One frame: Start, FixedUpdate (one physics step a frame), Update, coroutines, LateUpdate,
-        /// end of frame, destruction.</summary>
+        /// the first draw of renderers made active, end of frame, destruction.</summary>
         public static void Step(float deltaTime = FrameTime)
         {
             _frame++;
@@ -67,6 +68,7 @@ namespace UnityHost
             foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled && _started.Contains(b)) Send(b, "Update");
             ResumeCoroutines(c => c.Waiting is not WaitForEndOfFrame);
             foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled && _started.Contains(b)) Send(b, "LateUpdate");
+            DrawFirst();
             ResumeCoroutines(c => c.Waiting is WaitForEndOfFrame);
 
             foreach (var due in _timedDestroy.Where(d => d.time <= Time.time).ToList())
@@ -114,6 +116,7 @@ namespace UnityHost
             _coroutines.Clear();
             _operations.Clear();
             _started.Clear();
+            _undrawn.Clear();
             _log.Clear();
             SceneBuilders.Clear();
             SceneManager.Reset();
@@ -159,9 +162,11 @@ namespace UnityHost
             }
         }
 
-        /// <summary>Awake, then OnEnable if enabled; Start waits for the next frame.</summary>
+        /// <summary>Awake, then OnEnable if enabled; Start waits for the next frame. A renderer not yet
+        /// drawn waits for the frame's draw.</summary>
         internal static void Activate(Component c)
         {
+            if (c is Renderer r && !r._drawn) _undrawn.Add(r);
             if (c is not MonoBehaviour mb) return;
             if (!mb._awoken)
             {
@@ -169,6 +174,19 @@ namespace UnityHost
                 Send(mb, "Awake");
             }
             if (mb.enabled && mb.gameObject && mb.gameObject.activeInHierarchy) Send(mb, "OnEnable");
+        }
+
+        /// <summary>As Unity does on a renderer's first draw, its scripts get OnBecameVisible, once, if it
+        /// is enabled, active and visible then (UnityHost.RenderingHost.SetVisible sends the later ones).</summary>
+        static void DrawFirst()
+        {
+            foreach (Renderer r in _undrawn.ToList())
+                if (r && !r._drawn && r.enabled && r._visible && r.gameObject.activeInHierarchy)
+                {
+                    r._drawn = true;
+                    r.gameObject.SendMessage("OnBecameVisible");
+                }
+            _undrawn.Clear();
         }
 
         internal static void ActivateHierarchy(GameObject root) =>
