@@ -262,8 +262,11 @@ public class Jukebox : MonoBehaviour
         }
 		Transform[] disksToMove = GetDisksToMove(direction);
         float t = 0;
-        while (t < _animationTime)
+        bool lastFrame = false;
+        while (!lastFrame)
 		{
+			// The last pass samples the end (Remap clamps t), so the discs land on their slots.
+			lastFrame = t >= _animationTime;
 			for (int i = 0; i < 4; i++)
 			{
 				Vector2 finalPosition = originalPositions[i];
@@ -490,9 +493,11 @@ public class Jukebox : MonoBehaviour
 				break;
             }
 			trackIndex += direction;
-			// Returns without changing music once the search comes back to where it started.
+			// Returns without changing music, back on the track it started from, once the search
+			// comes back to where it started.
 			if (trackIndex == _currentTrackSelected)
 			{
+				_currentTrackSelected -= direction;
 				return;
 			}
         }
@@ -513,7 +518,7 @@ public class Jukebox : MonoBehaviour
 				_leftArrowTweener.Kill();
                 _leftArrow.transform.position = _leftArrowInitialPos;
 			}
-			_leftArrowTweener = _leftArrow.transform.DOPunchPosition(new Vector3(-10 + _leftArrow.transform.position.x, 0, 0), 0.5f, 10, 1).SetUpdate(true);
+			_leftArrowTweener = _leftArrow.transform.DOPunchPosition(new Vector3(-10, 0, 0), 0.5f, 10, 1).SetUpdate(true);
 		}
 		if (direction > 0)
 		{
@@ -522,7 +527,7 @@ public class Jukebox : MonoBehaviour
                 _rightArrowTweener.Kill();
                 _rightArrow.transform.position = _rightArrowInitialPos;
             }
-            _rightArrowTweener = _rightArrow.transform.DOPunchPosition(new Vector3(10 + _rightArrow.transform.position.x, 0, 0), 0.5f, 10, 1).SetUpdate(true);
+            _rightArrowTweener = _rightArrow.transform.DOPunchPosition(new Vector3(10, 0, 0), 0.5f, 10, 1).SetUpdate(true);
         }
         StaticInstance<MusicManager>.Instance.ChangeSingleTrack(_disks[_currentDiskSelected][_currentTrackSelected]);
     }

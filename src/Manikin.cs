@@ -32,7 +32,7 @@ public abstract class Manikin : MonoBehaviour
         PenguinInputController.OnInteract.AddListener(OnInteract);
     }
 
-    private void OnDestroy()
+    protected virtual void OnDestroy()
     {
         SaveSystem.OnLoad.RemoveListener(LoadManekin);
         SaveSystem.OnSave.RemoveListener(SaveManekin);

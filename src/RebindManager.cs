@@ -32,8 +32,8 @@ public class RebindManager : MonoBehaviour
             {
                 foreach (var binding in actionMap.bindings) // loops through all bindings of one action map
                 {
-                    // A binding with no override writes nothing, so an earlier value under the
-                    // same key is left in place.
+                    // A binding with no override (e.g. reset to its default) clears any earlier
+                    // value under the same key, which LoadInputs then skips.
                     if (!string.IsNullOrEmpty(binding.overridePath))
                     {
                         // Keys are binding GUIDs, which are unique across assets, so all the
@@ -41,6 +41,10 @@ public class RebindManager : MonoBehaviour
                         string key = binding.id.ToString();
                         string value = binding.overridePath;
                         PlayerPrefs.SetString(key, value);
+                    }
+                    else
+                    {
+                        PlayerPrefs.SetString(binding.id.ToString(), string.Empty);
                     }
                 }
             }

@@ -18,10 +18,10 @@ public class RopeSkinManikin : Manikin
     {
         base.Awake();
 
-        // The event is static and recreated in every instance's Awake. Start listeners are added
-        // after every Awake in a scene load, so for dummies present at load they all end up on the
-        // same final event.
-        OnEquipRopeSkin = new UnityEvent<int, bool>();
+        // The event is static and made by the first instance's Awake, so a dummy that comes later
+        // (e.g. in an additively loaded scene) keeps the listeners already on it. Each dummy
+        // removes its own listener when it is destroyed.
+        OnEquipRopeSkin ??= new UnityEvent<int, bool>();
     }
 
     protected override void Start()
@@ -29,6 +29,13 @@ public class RopeSkinManikin : Manikin
         base.Start();
 
         OnEquipRopeSkin.AddListener(UnEquipSkin);
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+
+        OnEquipRopeSkin.RemoveListener(UnEquipSkin);
     }
 
     protected override void LoadManekin()

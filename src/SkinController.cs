@@ -84,6 +84,7 @@ public class SkinController : MonoBehaviour
     {
         SaveSystem.OnSave?.RemoveListener(SaveSkinEquiped);
         SaveSystem.OnLoad?.RemoveListener(LoadSkinEquiped);
+        SkinManikin.OnEquipSkin?.RemoveListener(ChangeSkin);
 
         if (NetworkSingleton<PlayerManager>.Instance.IsOnline.Value && !NetworkManager.Singleton.IsHost)
             SaveSystem.OnLoadClient.RemoveListener(LoadClientSkin);

@@ -18,9 +18,9 @@ public class SkinManikin : Manikin
     {
         base.Awake();
 
-        // This static event is replaced in each Awake. Listeners are added in Start so that they
-        // attach to the final instance.
-        OnEquipSkin = new UnityEvent<int, int>();
+        // This static event is made by the first instance's Awake, so a dummy that comes later
+        // keeps the listeners already on it. Each dummy removes its own listener when destroyed.
+        OnEquipSkin ??= new UnityEvent<int, int>();
     }
 
     protected override void Start()
@@ -28,6 +28,13 @@ public class SkinManikin : Manikin
         base.Start();
 
         OnEquipSkin.AddListener(UnEquipSkin);
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+
+        OnEquipSkin.RemoveListener(UnEquipSkin);
     }
 
     protected override void LoadManekin()

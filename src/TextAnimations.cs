@@ -50,7 +50,6 @@ public class TextColorAnimation : TextAnimationBase
             if (i < textInfo.characterInfo.Length)
             {
                 TMP_CharacterInfo charInfo = textInfo.characterInfo[i];
-                color.a = 0;
                 charInfo.color = color;
                 
                 int meshIndex = charInfo.materialReferenceIndex;

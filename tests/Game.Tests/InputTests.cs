@@ -170,6 +170,15 @@ namespace Game.Tests
 
             Assert.Equal("<Keyboard>/j", asset.actionMaps[0].bindings[1].overridePath);
             Assert.Null(asset.actionMaps[0].bindings[0].overridePath);
+
+            asset.actionMaps[0].ApplyBindingOverride(1, new InputBinding());
+            UnityEngine.Object.Destroy(go);
+            Loop.Step();
+            asset = Asset();
+            go = Build("Rebind");
+            Add<RebindManager>(go, ("inputActions", new[] { asset }));
+            go.SetActive(true);
+            Assert.Null(asset.actionMaps[0].bindings[1].overridePath);
         }
 
         [Theory]

@@ -736,10 +736,13 @@ namespace Game.Tests
             GameObject root = Build("Jukebox");
             var title = Build("Title", root).AddComponent<LocalizeStringEvent>();
             Track[] baseTracks = { Song("Base0", Music.Base), Song("Secret", Music.Remix1), Song("Base2", Music.Base) };
-            Disk[] discs = { Disc(root, Music.Base, baseTracks), Disc(root, Music.Bits, Song("Bits0", Music.Bits)), Disc(root, Music.Remix2, Song("Remix0", Music.Remix2)) };
+            Disk[] discs = { Disc(root, Music.Base, baseTracks), Disc(root, Music.Bits, Song("Bits0", Music.Bits)), Disc(root, Music.Remix2, Song("Remix0", Music.Remix2)),
+                Disc(root, Music.Remix1, Song("Remix1", Music.Remix1)) };
+            GameObject right = Build("Right", root);
+            right.transform.position = new Vector3(500, 0, 0);
             Add<Jukebox>(root, ("_animationTime", 0.1f), ("_disks", discs),
                 ("_songTitle", new[] { title }), ("_titleAnimator", root.AddComponent<Animator>()), ("_lockedDisk", root.AddComponent<StudioEventEmitter>()),
-                ("_selectDisk", root.AddComponent<StudioEventEmitter>()), ("_leftArrow", Build("Left", root)), ("_rightArrow", Build("Right", root)));
+                ("_selectDisk", root.AddComponent<StudioEventEmitter>()), ("_leftArrow", Build("Left", root)), ("_rightArrow", right));
             root.SetActive(true);
             Loop.Step();
             string Turn()
@@ -750,6 +753,10 @@ namespace Game.Tests
             }
 
             Assert.Equal("Base0", LocalizationHost.Shown(title));
+            Assert.Equal("UnlockRemix1 Base", Turn());
+            Press(UI, "UIHorizontal");
+            Press(UI, "UIHorizontal");
+            Assert.Equal("UnlockRemix1", LocalizationHost.Shown(title));
             Assert.Equal("Remix0 Remix2", Turn());
             Assert.Equal("UnlockBits Remix2", Turn());
             Assert.Equal("Base0 Base", Turn());
@@ -757,6 +764,7 @@ namespace Game.Tests
 
             Assert.Same(baseTracks[2], MusicManager.Instance.CurrentTrack);
             Assert.Equal("Base2", LocalizationHost.Shown(title));
+            Assert.InRange(right.transform.position.x, 490f, 510f);
         }
 
         [Fact]
@@ -809,7 +817,7 @@ namespace Game.Tests
 
             Animation<TextColorAnimation>("color", Color.red).AnimationUpdate(text, "you");
             Color32[] colors = text.textInfo.meshInfo[0].colors32;
-            Assert.Equal(new Color32(255, 0, 0, 0), colors[3 * 4]);
+            Assert.Equal(new Color32(255, 0, 0, 255), colors[3 * 4]);
             Assert.Equal(new Color32(255, 255, 255, 255), colors[0]);
             Animation<TextShakeAnimation>("shakeAmount", 0.5f).AnimationUpdate(text, "you");
             Assert.NotEqual(new Vector3(3, 1, 0), Vertex(3));

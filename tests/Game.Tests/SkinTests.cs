@@ -155,7 +155,7 @@ namespace Game.Tests
         {
             Boot();
             GameObject dummy = Dummy<RopeSkinManikin>("Rope", Skins.Fish);
-            Material[] ropes = { null, null, null, RenderingHost.NewMaterial("Fish") };
+            Material[] ropes = { null, null, null, RenderingHost.NewMaterial("Fish"), RenderingHost.NewMaterial("Box") };
             var line = Build("Line").AddComponent<LineRenderer>();
             Add<RopeSkinController>(line.gameObject, ("_rope", line), ("_ropeSkins", ropes), ("_defaultMaterial", RenderingHost.NewMaterial("Plain"))).gameObject.SetActive(true);
             Wardrobe(dummy);
@@ -165,6 +165,14 @@ namespace Game.Tests
             Assert.False(Shown(dummy, 0) || Shown(dummy, 1));
             SaveSystem.SaveGame();
             Assert.True(SaveSystem.LoadData<bool>("Rope_RopeSkinEnabled"));
+
+            GameObject late = Dummy<RopeSkinManikin>("Late", Skins.Box);
+            late.transform.position = _penguins[0].position = new Vector3(10, 0, 0);
+            late.SetActive(true);
+            Loop.Step();
+            Interact(0);
+            Assert.Same(ropes[4], line.sharedMaterial);
+            Assert.True(Shown(dummy, 0) && Shown(dummy, 1));
 
             Interact(0);
             Assert.Equal("Plain", line.sharedMaterial.name);
