@@ -187,10 +187,7 @@ public class CollectablesManager : Singleton<CollectablesManager>
     {
         SaveSystem.OnLoad?.RemoveListener(LoadCollectables);
         SaveSystem.OnSave?.RemoveListener(SaveCollectables);
-        if (NetworkSingleton<PlayerManager>.Instance.IsOnline.Value && !NetworkManager.Singleton.IsHost)
-        {
-            SaveSystem.OnLoadClient.RemoveListener(LoadClientColectables);
-        }
+        SaveSystem.OnLoadClient?.RemoveListener(LoadClientColectables);
     }
 
     public void ShowNewTimeTrialNotification()

@@ -162,6 +162,7 @@ public class ComplexAchievementChecker : MonoBehaviour
 			else
 			{
 				_metersFalling = 0;
+				_falling = false;
 			}
 		}
 	}

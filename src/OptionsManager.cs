@@ -116,7 +116,7 @@ public class OptionsManager : Singleton<OptionsManager>
 
             case "zh-hans":
             case "zh-hant":
-                return "zn-CN";
+                return "zh-CN";
 
             default:
                 return "en-US";

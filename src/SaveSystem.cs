@@ -157,7 +157,7 @@ public static class SaveSystem
     private static void DeleteSaveKey(string key, int SaveFile)
     {
         var savePath = GetSavePath(SaveFile);
-        ES3.DeleteKey(savePath + key, _es3Settings);
+        ES3.DeleteKey(key, savePath, _es3Settings);
     }
 
     /// <summary>

@@ -50,6 +50,7 @@ public class TimeTrialsPopupController : UIController
         base.OnDestroy();
         if (StaticInstance<UIManager>.Instance != null)
             StaticInstance<UIManager>.Instance.UIMovement -= SelectTimeTrial;
+        PlayerManager.Instance.UnselectTimeTrial.RemoveListener(Unselect);
     }
 
     public void SetTimeTrial(int timeTrial)

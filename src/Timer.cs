@@ -52,6 +52,9 @@ public class Timer : StaticInstance<Timer>
     {
         Pause.Instance?.onGamePaused.RemoveListener(StopTimers);
         Pause.Instance?.onGameResumed.RemoveListener(StartTimers);
+        SaveSystem.OnSave.RemoveListener(SaveTimers);
+        SaveSystem.OnLoad.RemoveListener(LoadTimers);
+        SaveSystem.OnLoadClient.RemoveListener(LoadClientTimers);
     }
 
     private void SaveTimers()

@@ -11,9 +11,6 @@ using Newtonsoft.Json.Serialization;
 /// <summary>Only JSON files under the persistent data path exist here, so the settings choose nothing else.</summary>
 public class ES3Settings
 {
-    /// <summary>The file used when a call names none.</summary>
-    internal const string DefaultPath = "SaveFile.es3";
-
     public ES3Settings(params Enum[] settings) { }
 }
 
@@ -50,12 +47,12 @@ public static class ES3
         if (FileExists(path)) File.Delete(FullPath(path));
     }
 
-    /// <summary>Removes the key from the settings' file (the default file here).</summary>
-    public static void DeleteKey(string key, ES3Settings settings)
+    /// <summary>Removes the key from the file at that path.</summary>
+    public static void DeleteKey(string key, string path, ES3Settings settings)
     {
-        JObject file = Read(ES3Settings.DefaultPath);
+        JObject file = Read(path);
         if (file == null || !file.Remove(key)) return;
-        File.WriteAllText(FullPath(ES3Settings.DefaultPath), file.ToString(Formatting.Indented));
+        File.WriteAllText(FullPath(path), file.ToString(Formatting.Indented));
     }
 
     /// <summary>A relative path such as "save0.scs" lies in the persistent data folder.</summary>
