@@ -85,8 +85,7 @@ public class AnchorAction : PenguinAction
         }
 
         // If we start off on ice we want to continue movement
-        if (Controller.Flags.HasFlag(PenguinFlags.OnIce))
-            _prevOnIce = true;
+        _prevOnIce = Controller.Flags.HasFlag(PenguinFlags.OnIce);
     }
 
     public override void LogicUpdate()

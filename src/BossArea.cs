@@ -171,12 +171,15 @@ public class BossArea : NetworkBehaviour
     {
         if (!PlayerManager.Instance.IsOnline.Value || IsHost)
         {
-            // Throws if the clear was the last map, because _currentMap then equals the list
-            // length.
+            // Past _maxMaps there is no next map, as clients are told with -1.
+            if (_currentMap >= _maxMaps)
+                return;
             _shuffledList[_currentMap].transform.parent.gameObject.SetActive(true);
             _shuffledList[_currentMap].StartMap();
             return;
         }
+        if (_nextMap < 0)
+            return;
         _maps[_nextMap].transform.parent.gameObject.SetActive(true);
         _maps[_nextMap].StartMap();
     }
@@ -228,11 +231,10 @@ public class BossArea : NetworkBehaviour
         if (IsHost)
             return;
 
-        // A -1 next index keeps the previous _nextMap value.
+        // A -1 next index means the cleared map was the last one.
         if (currentMap >= 0)
             _prevMap = currentMap;
-        if (nextMap >= 0)
-            _nextMap = nextMap;
+        _nextMap = nextMap;
 
         LevelCleared.Invoke();
 

@@ -329,6 +329,10 @@ public class CheckpointAnimation : NetworkBehaviour
                 }
             }
             Bread.Instance.Penguin.SetEmote(0);
+            if (!PlayerManager.Instance.IsOnline.Value)
+                _callCharlieBreadSound.Stop();
+            else
+                StopBreadCallCharlieSoundServerRPC();
 
             // Charlie flies back only when neither player is still holding the call.
             if (!_fredCallingCharlie)
@@ -355,6 +359,10 @@ public class CheckpointAnimation : NetworkBehaviour
                 }
             }
             Fred.Instance.Penguin.SetEmote(0);
+            if (!PlayerManager.Instance.IsOnline.Value)
+                _callCharlieFredSound.Stop();
+            else
+                StopFredCallCharlieSoundServerRPC();
 
             if (!_breadCallingCharlie)
             {

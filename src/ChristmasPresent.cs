@@ -3,7 +3,7 @@ using Unity.Netcode;
 
 /// <summary>
 /// Present the player carries to the tree; once placed it stays locked and its position is saved
-/// under its object name.
+/// under its object name. Loading a save from before it was placed frees it again.
 /// </summary>
 public class ChristmasPresent : NetworkBehaviour
 {
@@ -38,6 +38,15 @@ public class ChristmasPresent : NetworkBehaviour
             transform.position = SaveSystem.LoadData<Vector3>(this.gameObject.name + "_Position");
             PresentPlaced();
         }
+        else if (_placed)
+        {
+            // Placed after that save, whose tree state does not count it: it can be carried and
+            // counted again.
+            _placed = false;
+            _grabbable.enabled = true;
+            _grabbable.MakeGrabbable();
+            this.gameObject.tag = "ChristmasPresent";
+        }
     }
 
     private void LoadClientPresent()
@@ -48,7 +57,8 @@ public class ChristmasPresent : NetworkBehaviour
 
     public void SavePresent()
     {
-        SaveSystem.SaveData(this.gameObject.name + "_Position", transform.position);
+        if (_placed)
+            SaveSystem.SaveData(this.gameObject.name + "_Position", transform.position);
     }
 
     /// <summary>

@@ -45,7 +45,7 @@ public class DialogMisionController : Singleton<DialogMisionController>
     private void Start()
     {
         // This is checked only once, so the saved flags must already be loaded when Start runs.
-        if (IsMisionCompleted(DialogMision.Jeff_Delivered))
+        if (IsMisionCompleted(DialogMision.Jeff_Delivered) && _jeff != null)
         {
             Destroy(_jeff.gameObject);
         }

@@ -54,4 +54,9 @@ public class Grabbable : MonoBehaviour
     {
         _ungrabbable = true;
     }
+
+    public void MakeGrabbable()
+    {
+        _ungrabbable = false;
+    }
 }

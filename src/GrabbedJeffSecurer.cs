@@ -7,6 +7,10 @@ public class GrabbedJeffSecurer : UnityEngine.MonoBehaviour
 
     public void JeffGrabbed()
     {
+        if (_jeffGrabbedCoroutine != null)
+        {
+            StopCoroutine(_jeffGrabbedCoroutine);
+        }
         _jeffGrabbedCoroutine = StartCoroutine(MakeSureJeffIsGrabbed());
     }
 

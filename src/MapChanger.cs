@@ -81,8 +81,8 @@ public class MapChanger : ElectricObject
     }
     private void OnDisable()
     {
-        TwoWayCountdown.Instance.StopTimer(_countdown);
-        TwoWayCountdown.Instance.RestartTimer(_countdown);
+        TwoWayCountdown.Instance?.StopTimer(_countdown);
+        TwoWayCountdown.Instance?.RestartTimer(_countdown);
         if (_countdown != null)
         {
             _countdown.Ended?.RemoveListener(Fail);

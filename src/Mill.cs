@@ -181,10 +181,11 @@ public class Mill : ElectricObject
                 // Clients leave the final pose to the host.
                 if (!NetworkSingleton<PlayerManager>.Instance.IsOnline.Value || Unity.Netcode.NetworkManager.Singleton.IsHost)
                     transform.rotation = Quaternion.Euler(0, 0, yRot);
-                // Next target is read from the actual transform; eulerAngles is 0–360, so the
+                // Next turn starts from this turn's final angle, not the transform, which a client
+                // leaves to the host and does not move off-screen; kept within 0–360, so the
                 // target may exceed 360 and Lerp still moves by exactly _angle.
-                _initialRotation = transform.rotation.eulerAngles.z;
-                finalRotation = transform.rotation.eulerAngles.z + _angle;
+                _initialRotation = finalRotation % 360;
+                finalRotation = _initialRotation + _angle;
 
                 _wasRotating = false;
                 if (_hasToStop) _hasElectricity = false;
@@ -253,7 +254,7 @@ public class Mill : ElectricObject
         float angle = transform.rotation.eulerAngles.z + _anticipationRotation;
         float direction = 1;
         // i shrinks each swing, so the extra pause time shortens and later swings finish sooner;
-        // the loop ends only when stopped from outside or off-screen.
+        // the loop ends only when stopped from outside, off-screen or without power.
         int i = _anticipationSwings / 2;
         var v = _anticipationRotation / (rotationTime + pauseTime * i);
         Quaternion targetRotation = Quaternion.Euler(0.0f, 0.0f, angle);
@@ -280,15 +281,15 @@ public class Mill : ElectricObject
                 t = 0;
             }
 
-            if (visible.IsVisible)
+            if (visible.IsVisible && _hasElectricity)
             {
                 if(!NetworkSingleton<PlayerManager>.Instance.IsOnline.Value || Unity.Netcode.NetworkManager.Singleton.IsHost)
                     transform.rotation = Quaternion.RotateTowards(transform.rotation, targetRotation, v * Time.deltaTime);
             }
             else
             { 
-                // Leaving the screen ends the anticipation and clears the flag so it can start
-                // again.
+                // Leaving the screen or losing power (TurnOff, Reset) ends the anticipation and
+                // clears the flag so it can start again.
                 _anticipating = false;
                 if (_anticipationSound != null)
                 {

@@ -25,6 +25,14 @@ public class MoleOrderController : MonoBehaviour
         Instance = this;
     }
 
+    private void OnDestroy()
+    {
+        SaveSystem.OnSave.RemoveListener(SaveMoleList);
+        SaveSystem.OnLoad.RemoveListener(LoadMoleList);
+        SaveSystem.OnLoadClient.RemoveListener(LoadClientMoleList);
+        MoleController.OnMoleTalked.RemoveListener(NextMole);
+    }
+
     private void SaveMoleList()
     {
         SaveSystem.SaveData("CurrentMole", _currentMole);

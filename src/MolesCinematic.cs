@@ -101,6 +101,9 @@ public class MolesCinematic : InteractableObject
         Bread.Instance.EnableInput();
         Fred.Instance.EnableInput();
 
+        Bread.Instance.MuteAudio(false);
+        Fred.Instance.MuteAudio(false);
+
         StaticInstance<Pause>.Instance.SetEnablePause(true);
 	}
 

@@ -23,13 +23,13 @@ public class NPCOptimizer : MonoBehaviour
     public void OnBecameInvisible() {
         for (int i = 0; i < this.disableObject.Length; i++) {
             this.disableObject[i].SetActive(false);
-            this.animator.enabled = false;
         }
+        this.animator.enabled = false;
     }
     public void OnBecameVisible() {
         for (int i = 0; i < this.disableObject.Length; i++) {
             this.disableObject[i].SetActive(true);
-            this.animator.enabled = true;
         }
+        this.animator.enabled = true;
     }
 }

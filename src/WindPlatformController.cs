@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Unity.Netcode;
 using Unity.Netcode.Components;
 using UnityEngine;
@@ -7,6 +8,7 @@ public class WindPlatformController : MonoBehaviour
     [SerializeField] private SwingPlatformController _swingPlatformController;
     private NetworkTransform _networkTransform;
     private NetworkRigidbody2D _networkRigidbody2D;
+    private readonly List<WindController> _windControllers = new List<WindController>();
 
     private void Start()
     {
@@ -41,13 +43,25 @@ public class WindPlatformController : MonoBehaviour
         if (NetworkSingleton<PlayerManager>.Instance.IsOnline.Value && !NetworkManager.Singleton.IsHost)
             return;
 
-        // Layer 16 is expected to carry a WindController; every trigger entry subscribes the swing
-        // platform to that wind's start and stop events.
+        // Layer 16 is expected to carry a WindController; the first entry into each wind subscribes
+        // the swing platform to its start and stop events, until the platform is destroyed.
         if (collision.gameObject.layer == 16)
         {
             WindController windController = collision.GetComponent<WindController>();
+            if (_windControllers.Contains(windController))
+                return;
+            _windControllers.Add(windController);
             windController.WindStarted += WindStarted;
             windController.WindStoped += WindStopped;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        foreach (WindController windController in _windControllers)
+        {
+            windController.WindStarted -= WindStarted;
+            windController.WindStoped -= WindStopped;
         }
     }
 

@@ -385,6 +385,7 @@ namespace Game.Tests
             Assert.True(mole.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Dance"));
             cinematic.StopCinematic();
             Assert.True(InputOn(_bread) && InputOn(_fred));
+            Assert.True(Get<AudioPlayer>(_bread, "_audioPlayer").AudioEnabled && Get<AudioPlayer>(_fred, "_audioPlayer").AudioEnabled);
             NoExceptions();
         }
 

@@ -230,6 +230,14 @@ namespace Game.Tests
             Loop.Seconds(0.6f);
             Assert.Equal(0, Drawn(button));
             Assert.Equal(new[] { "finished", "restarted" }, events);
+
+            // Let go halfway: the fill turns back at once and never finishes.
+            Enter(button, bread);
+            Loop.Seconds(0.5f);
+            Exit(button, bread);
+            Loop.Seconds(1.2f);
+            Assert.Equal(0, Drawn(button));
+            Assert.Equal(new[] { "finished", "restarted", "restarted" }, events);
         }
 
         // A mill of 90 degrees a turn: 1 s turning, 2 s charging with a 0.5 s swing before the next turn.
@@ -274,6 +282,13 @@ namespace Game.Tests
             Loop.Seconds(3f);
             Assert.Equal(180, Angle(mill), 0.5);
             Assert.Equal(new[] { "moving", "finished", "started", "moving", "finished" }, events);
+
+            mill.TurnOn();
+            Loop.Seconds(2.8f);
+            Assert.True(swing.IsPlaying());
+            mill.TurnOff();
+            Loop.Seconds(1f);
+            Assert.False(swing.IsPlaying());
         }
 
         [Fact]
@@ -283,6 +298,21 @@ namespace Game.Tests
 
             mill.TurnOn();
             Loop.Seconds(4.2f);
+
+            Assert.Equal(180, Angle(mill), 0.5);
+        }
+
+        [Fact]
+        public void AGuestsMillSeenAgainTurnsOnFromItsLastTurn()
+        {
+            PlayerManager.Instance.IsOnline.Value = true;
+            Unity.Netcode.NetworkManager.Singleton.StartClient();
+            Mill mill = NewMill(seen: false);
+
+            mill.TurnOn();
+            Loop.Seconds(3.2f);
+            RenderingHost.SetVisible(mill.GetComponent<SpriteRenderer>(), true);
+            Loop.Seconds(1f);
 
             Assert.Equal(180, Angle(mill), 0.5);
         }
@@ -392,7 +422,7 @@ namespace Game.Tests
 
         // The boss scene: four maps to beat in 2 s each, the arena and its animator (2 s a chain break), the HUD,
         // and the boss button (3 s the first cutscene, then 1 s), pressed here.
-        static BossArea Arena(bool randomize = false)
+        static BossArea Arena(bool randomize = false, int maxMaps = 4)
         {
             Handle<Bread>("Bread");
             Handle<Fred>("Fred");
@@ -402,7 +432,7 @@ namespace Game.Tests
             var maps = Enumerable.Range(0, 4).Select(i => Add<MapChanger>(Build("Changer", Build("Map", scene)), ("_timeToBeat", 2f))).ToList();
             Transform spawn = Build("Spawn", scene).transform;
             spawn.position = new Vector3(90, 2, 0);
-            BossArea area = Add<BossArea>(arena, ("_maps", maps), ("_randomizeOrder", randomize), ("_door", Trunk()), ("_failTroncho", Trunk()),
+            BossArea area = Add<BossArea>(arena, ("_maps", maps), ("_randomizeOrder", randomize), ("_maxMaps", maxMaps), ("_door", Trunk()), ("_failTroncho", Trunk()),
                 ("_intro", Build("Intro", scene)), ("_ending", Build("Ending", scene)), ("_finalCinematic", Timeline(scene, 5)),
                 ("_breadSpawn", spawn), ("_fredSpawn", spawn));
             Add<BossAnimator>(arena, Chains.Select(c => (c, (object)Timeline(scene, 2))).Append(("_resetTimeline", Timeline(scene, 1)))
@@ -451,6 +481,21 @@ namespace Game.Tests
             Assert.True(PlayablesHost.IsPlaying(Get<PlayableDirector>(area, "_finalCinematic")));
             Assert.Null(CountDown());
             Assert.Equal(5, events.Count);
+        }
+
+        [Fact]
+        public void BossPlaysNoMapPastItsMaximum()
+        {
+            BossArea area = Arena(maxMaps: 2);
+            var animator = area.GetComponent<BossAnimator>();
+            Loop.Seconds(3.1f);
+            for (int map = 0; map < 2; map++)
+            {
+                Maps(area)[map].TurnOn();
+                animator.DeactivateMap();
+                animator.ActivateNextMap();
+            }
+            Assert.DoesNotContain(Maps(area), Shown);
         }
 
         [Fact]

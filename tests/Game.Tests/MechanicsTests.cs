@@ -500,6 +500,7 @@ public class MechanicsTests : EngineTest
         platform.SetActive(true);
         Loop.Step();
         Enter(body, wind.gameObject);
+        Enter(body, wind.gameObject);
         Assert.True(Loop.Until(() => wind.WindBlowing));
         Assert.Equal(Vector2.zero, body.velocity);
         Loop.Frames(10);
@@ -508,6 +509,11 @@ public class MechanicsTests : EngineTest
         Vector2 swing = body.velocity;
         Loop.Frames(10);
         Assert.Equal(swing, body.velocity);
+
+        UnityEngine.Object.Destroy(platform);
+        Loop.Step();
+        Assert.Single(wind.WindStarted.GetInvocationList());
+        Assert.Single(wind.WindStoped.GetInvocationList());
     }
 
     [Theory]

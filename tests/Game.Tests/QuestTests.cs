@@ -312,6 +312,16 @@ namespace Game.Tests
             Assert.Equal(6, State(tree));
             Assert.False(first.GetComponent<Grabbable>().Grab(_bread.transform));
             Assert.True(other.Grab(_bread.transform));
+
+            // A present delivered after the last save is carried and counted again once that save loads.
+            Enter(tree, other);
+            SaveSystem.LoadGame();
+            SaveSystem.SaveGame();
+            Assert.Equal(6, State(tree));
+            Assert.False(SaveSystem.KeyExist("Present9_Position"));
+            Assert.True(other.Grab(_bread.transform));
+            Enter(tree, other);
+            Assert.Equal(7, State(tree));
         }
         #endregion
 

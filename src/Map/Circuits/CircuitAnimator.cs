@@ -99,6 +99,11 @@ namespace Map.Circuits
             }
             _switchedOn = true;
             _switchedOff = false;
+            // A timed emptying still running would fight the fill and raise OnCircuitRestarted.
+            if (_turnOffCoroutine != null)
+            {
+                StopCoroutine(_turnOffCoroutine);
+            }
             // A switch-on time of 0 fills the circuit at once and raises OnCircuitFinished in the
             // same call.
             if (_switchOnTime != 0)
@@ -155,7 +160,10 @@ namespace Map.Circuits
         private IEnumerator WaitOneFrameForEnablingParticles()
         {
             yield return new WaitForEndOfFrame();
-            _particles.Play();
+            if (!_particlesNull)
+            {
+                _particles.Play();
+            }
         }
 
         /// <summary>
@@ -169,6 +177,11 @@ namespace Map.Circuits
             }
             _switchedOff = true;
             _switchedOn = false;
+            // A timed fill still running would fight the emptying and raise OnCircuitFinished.
+            if (_turnOnCoroutine != null)
+            {
+                StopCoroutine(_turnOnCoroutine);
+            }
             if (_switchOffTime != 0)
             {
                 if (_turnOffCoroutine != null)

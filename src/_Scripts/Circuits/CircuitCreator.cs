@@ -105,7 +105,7 @@ namespace _Scripts.Circuits
 
             if (_polyline.points.Count > 0 && !_lockAudioPosition)
             {
-                _audioPoint.position = _polyline.points[^1].point;
+                _audioPoint.position = transform.TransformPoint(_polyline.points[^1].point);
             }
         }
 
