@@ -130,6 +130,7 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
 
         if (_pingTimeOutTimer >= 15)
         {
+            _pingTimeOutTimer = 0;
             OnClientDisconnected(NetworkManager.Singleton.LocalClientId);
         }
     }
@@ -308,8 +309,8 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
     {
         EOSLobby.Instance.ConnectionLost((int)Epic.OnlineServices.Result.NoConnection);
 
-        StopCoroutine(CheckNetworkConnectivityEnumerator);
-        StopCoroutine(CheckNetworkConnectivityPeriodicallyEnumerator);
+        if (CheckNetworkConnectivityEnumerator != null) StopCoroutine(CheckNetworkConnectivityEnumerator);
+        if (CheckNetworkConnectivityPeriodicallyEnumerator != null) StopCoroutine(CheckNetworkConnectivityPeriodicallyEnumerator);
 
         if (!hosting)
         {

@@ -94,8 +94,9 @@ namespace UnityEngine
             return method == null ? null : UnityHost.Loop.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
         }
 
-        public void StopCoroutine(Coroutine routine) => UnityHost.Loop.StopCoroutine(this, routine);
-        public void StopCoroutine(IEnumerator routine) => UnityHost.Loop.StopCoroutine(this, routine);
+        /// <summary>As in Unity, a null routine throws.</summary>
+        public void StopCoroutine(Coroutine routine) => UnityHost.Loop.StopCoroutine(this, routine ?? throw new System.NullReferenceException("routine is null"));
+        public void StopCoroutine(IEnumerator routine) => UnityHost.Loop.StopCoroutine(this, routine ?? throw new System.NullReferenceException("routine is null"));
         public void StopCoroutine(string methodName) => UnityHost.Loop.StopCoroutine(this, methodName);
         public void StopAllCoroutines() => UnityHost.Loop.StopCoroutines(this);
         #endregion

@@ -435,8 +435,10 @@ namespace Game.Tests
             Online(host);
             Loop.Seconds(14.5f);
             Assert.True(Players.IsOnline.Value);
+            Loop.Seconds(0.6f);
+            Assert.Equal(host, Net.IsHost);
 
-            Loop.Seconds(1.5f);
+            Loop.Seconds(0.9f);
 
             Assert.False(Players.IsOnline.Value || Net.IsHost);
             Assert.Equal("MainMenu", GameManager.Instance.GetCurrentFSMStateName());
