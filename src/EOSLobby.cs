@@ -71,6 +71,8 @@ public class EOSLobby : MonoBehaviour
     public bool IsConnected => _isConnected;
 
     private bool _waitingForCode;
+    private Coroutine _waitForCodeCoroutine;
+    private UnityEngine.Events.UnityAction<string> _lobbyIdEndEdit;
 
     private EOSUserInfoManager _userInfoManager;
 
@@ -121,7 +123,8 @@ public class EOSLobby : MonoBehaviour
             }
         };
 
-        _lobbyIdInputField.onEndEdit.AddListener((a) => { OnInputFieldEndEdit(_lobbyIdInputField); });
+        _lobbyIdEndEdit = (a) => { OnInputFieldEndEdit(_lobbyIdInputField); };
+        _lobbyIdInputField.onEndEdit.AddListener(_lobbyIdEndEdit);
         SceneManager.sceneUnloaded += HideUsers;
     }
 
@@ -145,9 +148,8 @@ public class EOSLobby : MonoBehaviour
     
     private void OnDestroy()
     {
-        // This removes a new lambda, not the one added in Start, so the onEndEdit listener stays
-        // attached.
-        _lobbyIdInputField.onEndEdit.RemoveListener((a) => { OnInputFieldEndEdit(_lobbyIdInputField); });
+        _lobbyIdInputField.onEndEdit.RemoveListener(_lobbyIdEndEdit);
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         SceneManager.sceneUnloaded -= HideUsers;
     }
 
@@ -174,6 +176,7 @@ public class EOSLobby : MonoBehaviour
         {
             _isConnected = false;
             _isConnecting = false;
+            StopCoroutine(_waitForCodeCoroutine);
             _lobbyIdInputField.gameObject.SetActive(false);
             _hostNameDisplay.gameObject.SetActive(false);
             StaticInstance<GameManager>.Instance.SendEvent(UIStateMachineEvents.PlayMenu);
@@ -315,7 +318,7 @@ public class EOSLobby : MonoBehaviour
         _clientButton.gameObject.SetActive(false);
         _lobbyIdInputField.gameObject.SetActive(true);
         _lobbyIdInputField.Select();
-        StartCoroutine(WaitForCode());
+        _waitForCodeCoroutine = StartCoroutine(WaitForCode());
     }
 
     private IEnumerator WaitForCode()
@@ -379,8 +382,9 @@ public class EOSLobby : MonoBehaviour
                     // Loaded by name. It must match the scene name that OnSceneLoaded compares
                     // against.
                     SceneManager.LoadScene("CharacterSelection");
-                    // Subscribes OnSceneLoaded again each time a guest connects. Start already
-                    // subscribed it, so the handler can run more than once per load.
+                    // Start already subscribed OnSceneLoaded, so it is taken off first and the
+                    // handler runs once per load.
+                    SceneManager.sceneLoaded -= OnSceneLoaded;
                     SceneManager.sceneLoaded += OnSceneLoaded;
                 }
 
@@ -400,7 +404,7 @@ public class EOSLobby : MonoBehaviour
     private void ShowLobbySearchFailedError(Result result)
     {
         ConnectionLost((int)result, false);
-        StartCoroutine(WaitForCode());
+        _waitForCodeCoroutine = StartCoroutine(WaitForCode());
         StartCoroutine(WaitAndHideConnectionLostError());
     }
 
@@ -413,7 +417,7 @@ public class EOSLobby : MonoBehaviour
     private void ShowWrongCodeError()
     {
         _wrongCodeErrorDisplay.gameObject.SetActive(true);
-        StartCoroutine(WaitForCode());
+        _waitForCodeCoroutine = StartCoroutine(WaitForCode());
         StartCoroutine(HideWrongCodeError());
 
         // The extra hide watcher starts only when the popup scene is not loaded. It hides the

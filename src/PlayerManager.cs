@@ -189,7 +189,7 @@ public partial class PlayerManager : NetworkSingleton<PlayerManager>
             PacketsReceivedDelta = PacketsReceivedTotal - PacketsReceivedBeforeLastMinute;
             PacketsSizeRecievedDelta = PacketsSizeRecieved - PacketsSizeReceivedBeforeLastMinute;
 
-            Debug.Log("Packets Sent in las minute = " + PacketsDelta + "\nPackets Recieved in las minute = " + PacketsReceivedDelta + "\nAverage Packet Size in last minute = " + PacketsSizeRecievedDelta/PacketsReceivedDelta + "\nPackets Sent in total = " + PacketsSentTotal + "\nPackets Recieved in total = " + PacketsReceivedTotal + "\nAverage Packet Size total = " + PacketsSizeRecieved/PacketsReceivedTotal);
+            Debug.Log("Packets Sent in las minute = " + PacketsDelta + "\nPackets Recieved in las minute = " + PacketsReceivedDelta + "\nAverage Packet Size in last minute = " + PacketsSizeRecievedDelta/Math.Max(1, PacketsReceivedDelta) + "\nPackets Sent in total = " + PacketsSentTotal + "\nPackets Recieved in total = " + PacketsReceivedTotal + "\nAverage Packet Size total = " + PacketsSizeRecieved/Math.Max(1, PacketsReceivedTotal));
 
             PacketsSentBeforeLastMinute = PacketsSentTotal;
             PacketsReceivedBeforeLastMinute = PacketsReceivedTotal;

@@ -50,6 +50,7 @@ public class SteamLobby : MonoBehaviour
 
         _clientButton.onClick.AddListener(() =>
         {
+            if (!ulong.TryParse(_steamIdInputField.text, out _)) return;
             Debug.Log(ulong.Parse(_steamIdInputField.text));
             SteamMatchmaking.JoinLobby(new CSteamID(ulong.Parse(_steamIdInputField.text)));
         });

@@ -307,6 +307,12 @@ namespace Game.Tests
             Assert.False(lobby.IsNetworked() || Net.IsHost || Players.IsOnline.Value);
             Assert.Null(Lobbies.GetCurrentLobby());
             Assert.False(Shown(lobby, "_lobbyIdInputField") || Shown(lobby, "_lobbyIdDisplay"));
+            if (host) return;
+
+            lobby.StartClient();
+            TextMeshProHost.EndEdit(Get<TMP_InputField>(lobby, "_lobbyIdInputField"), "ZZZZZZ");
+            Loop.Seconds(1.2f);
+            Assert.Single(Loop.Log, line => line.Contains("BUCKET"));
         }
 
         static SteamLobby BuildSteamLobby()
