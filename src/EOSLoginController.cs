@@ -66,10 +66,14 @@ public class EOSLoginController : MonoBehaviour
         switch (StaticInstance<ShopSelector>.Instance.CurrentShop)
         {
             case ShopSelector.Shops.Epic:
-                // Epic relies on an existing login. If not logged in, no event is raised.
+                // Epic relies on an existing login. Without one, the login fails.
                 if (CheckIfLoggedIn())
                 {
                     LoginSuccess.Invoke();
+                }
+                else
+                {
+                    StartLoginWithLoginTypeAndTokenCallback(new LoginCallbackInfo { ResultCode = Result.NoConnection });
                 }
                 break;
             case ShopSelector.Shops.Steam:

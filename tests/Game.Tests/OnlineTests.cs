@@ -200,7 +200,7 @@ namespace Game.Tests
             EOSLoginController.Instance.StartLogin();
             Loop.Seconds(5);
 
-            Assert.Equal((loggedIn ? 1 : 0, shop == ShopSelector.Shops.Steam && !loggedIn ? 1 : 0), (succeeded, failed));
+            Assert.Equal((loggedIn ? 1 : 0, shop != ShopSelector.Shops.GOG && !loggedIn ? 1 : 0), (succeeded, failed));
             Assert.Equal(loggedIn, EOSLoginController.Instance.CheckIfLoggedIn());
         }
 
