@@ -11,9 +11,9 @@ namespace AlleNex
     {
         public new T this[int index]
         {
-            get => index >= Count
+            get => Count > 0 && index >= Count
                 ? this[index - Count]
-                : index < 0
+                : Count > 0 && index < 0
                     ? this[Count + index]
                     : base[index];
             set

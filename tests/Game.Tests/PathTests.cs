@@ -75,6 +75,7 @@ namespace Game.Tests
         {
             PathCreator creator = Creator();
             creator.PathClosed = true;
+            Assert.Equal(1, _modified);
             Assert.Equal(6, creator.Path.NumPoints);
             Near(new Vector3(2, 1), creator.Path[4].Position);
             Near(new Vector3(-2, -1), creator.Path[5].Position);
@@ -86,7 +87,7 @@ namespace Game.Tests
             Assert.Equal(4, Object.FindObjectsOfType<PathPointController>().Length);
             Assert.Equal(4, creator.Path.NumPoints);
             Assert.False(creator.PathClosed);
-            Assert.Equal(3, _modified);
+            Assert.Equal(4, _modified);
         }
 
         [Theory]
@@ -120,6 +121,26 @@ namespace Game.Tests
             Assert.Equal(type, creator.Path[3].Type);
             Near(new Vector3(x, y), creator.Path[4].Position);
             Near(new Vector3(1, 0), creator.Path[3].Position);
+        }
+
+        [Fact]
+        public void EachMoveOfEitherControlPointCorrectsTheOtherOne()
+        {
+            PathCreator creator = Creator(new Vector3(5, 0));
+            Drag(creator.Path[2], Vector3.zero);
+            Loop.Step();
+
+            creator.Path[2].Position = new Vector3(1, 1);
+            Loop.Step();
+            Loop.Step();
+            Near(new Vector3(1, -(float)System.Math.Sqrt(2)), creator.Path[4].Position);
+            creator.Path[4].Position = new Vector3(2, 0);
+            Loop.Step();
+            Near(Vector3.zero, creator.Path[2].Position);
+            int modified = _modified;
+            Loop.Step();
+            Loop.Step();
+            Assert.Equal(modified, _modified);
         }
 
         [Fact]

@@ -274,6 +274,7 @@ namespace Game.Tests
             Assert.NotEqual("Game", LastFsmEvent);
             Press("UICancel", 1);
             Assert.Equal("Game", LastFsmEvent);
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => new AlleNex.LoopList<Transform>()[0]);
         }
     }
 }

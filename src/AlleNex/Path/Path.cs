@@ -224,8 +224,8 @@ namespace AlleNex.Path
                     return;
             }
 
-            // Moving the opposite control point fires PointMoved for it in turn. This check stops
-            // that correction from correcting back.
+            // Should moving the opposite control point fire PointMoved for it while this
+            // correction runs, this check stops that correction from correcting back.
             if(LoopIndex(anchorIndex) == _lastIndexMoved)
             {
                 _lastIndexMoved = index;
@@ -237,11 +237,12 @@ namespace AlleNex.Path
                 : (_points[LoopIndex(toCorrectIndex)].Position - _points[index].Position).magnitude;
                 
             var dir = (_points[LoopIndex(toCorrectIndex)].Position - _points[index].Position).normalized;
+            _lastIndexMoved = index;
             _points[LoopIndex(anchorIndex)].Position = _points[LoopIndex(toCorrectIndex)].Position + dir * distance;
             // Flags the change so the controller's next transform check does not re-raise Move for
             // this programmatic move.
             _points[LoopIndex(anchorIndex)].LocalTransformChanged = true;
-            _lastIndexMoved = index;
+            _lastIndexMoved = -1;
         }
 
         private void SetParents(int startIndex, int endIndex, bool split = false)

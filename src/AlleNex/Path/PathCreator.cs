@@ -103,6 +103,7 @@ namespace AlleNex.Path
                 points[1].PointTransform.parent = Path[0].PointTransform;
 
                 Path.ChangeCloseValue(_pathClosed, points);
+                PathModified?.Invoke();
             }
             else
             {

@@ -49,17 +49,19 @@ namespace AlleNex.Path
                  transform.localRotation != _localRotation ||
                  transform.localScale != _localScale)
             {
+                _localPosition = transform.localPosition;
+                _localRotation = transform.localRotation;
+                _localScale = transform.localScale;
+                transform.hasChanged = false;
+
                 // This skips one change caused by Path.CorrectControlPoint and clears the flag.
-                // The cached local values are not updated in that case.
+                // The cached local values take that change too, so it is not reported later.
                 if (_point.LocalTransformChanged)
                 {
                     _point.LocalTransformChanged = false;
                     return;
                 }
 
-                _localPosition = transform.localPosition;
-                _localRotation = transform.localRotation;
-                _localScale = transform.localScale;
                 // Raised with the cached index, which IndexChanged keeps current when the path
                 // renumbers points.
                 _point.Move?.Invoke(_index);

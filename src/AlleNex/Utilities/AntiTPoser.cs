@@ -69,6 +69,7 @@ namespace AlleNex.Utilities
         [ContextMenu("PasteTransforms")]
         public void PasteTransforms()
         {
+            if (_animatedChilds == null) return;
             _noAnimatedChilds = new List<Transform>();
             GetAllChildsRecursive(transform, _noAnimatedChilds);
             for (int i = 0; i < _noAnimatedChilds.Count; i++)

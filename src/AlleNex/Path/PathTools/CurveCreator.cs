@@ -111,8 +111,8 @@ namespace AlleNex.Path.PathTools
                 for (int i = 0; i < Polyline.points.Count; i++)
                 {
                     PolylinePoint point = Polyline.points[i];
-                    // This divides by pointsCount - 1. With a single point, that divisor is zero.
-                    point.thickness = _widthCurve.Evaluate(Mathp.Remap(i, 0f, pointsCount - 1)) * _width;
+                    // This divides by pointsCount - 1, kept at least 1 so a single point takes the curve's start.
+                    point.thickness = _widthCurve.Evaluate(Mathp.Remap(i, 0f, Mathf.Max(pointsCount - 1, 1))) * _width;
                     Polyline.points[i] = point;
                 }
             }
@@ -148,7 +148,7 @@ namespace AlleNex.Path.PathTools
             }
             else
             {
-                for (int i = Mathf.CeilToInt(_evenlySpacedPoints.Length * (1 - _fill)); i < _evenlySpacedPoints.Length; i++)
+                for (int i = _evenlySpacedPoints.Length - Mathf.CeilToInt(_evenlySpacedPoints.Length * _fill); i < _evenlySpacedPoints.Length; i++)
                 {
                     Polyline.points.Add(new PolylinePoint(transform.InverseTransformPoint(_evenlySpacedPoints[i])));
                 }
