@@ -110,33 +110,33 @@ public class CollectablesManager : Singleton<CollectablesManager>
             // "SkinsCollected" is read but never written here; it only feeds CheckNewSkinsSystem.
             if (SaveSystem.KeyExist("SkinsCollected"))
             {
-                _skinsCollected = (int)(Skins)SaveSystem.LoadData<Skins>("SkinsCollected");
+                _skinsCollected = (int)SaveSystem.LoadData<Skins>("SkinsCollected");
             }
             if (SaveSystem.KeyExist("MultiSkinsCollected"))
             {
-                _multiSkinsCollected = (Skins)SaveSystem.LoadData<Skins>("MultiSkinsCollected");
+                _multiSkinsCollected = SaveSystem.LoadData<Skins>("MultiSkinsCollected");
             }
             if (SaveSystem.KeyExist("SingleSkinsCollected"))
             {
-                _singleSkinsCollected = (SingleSkins)SaveSystem.LoadData<SingleSkins>("SingleSkinsCollected");
+                _singleSkinsCollected = SaveSystem.LoadData<SingleSkins>("SingleSkinsCollected");
             }
             if (SaveSystem.KeyExist("AchievementsCompleted"))
             {
-                _achievementsCompleted = (Achievements)SaveSystem.LoadData<Achievements>("AchievementsCompleted");
+                _achievementsCompleted = SaveSystem.LoadData<Achievements>("AchievementsCompleted");
             }
             if (SaveSystem.KeyExist("ManualPagesCollected"))
             {
-                _manualPages = (ManualPages)SaveSystem.LoadData<ManualPages>("ManualPagesCollected");
+                _manualPages = SaveSystem.LoadData<ManualPages>("ManualPagesCollected");
             }
             if (SaveSystem.KeyExist("MusicUnlocked"))
             {
-                _musicUnlocked = (Music)SaveSystem.LoadData<Music>("MusicUnlocked");
+                _musicUnlocked = SaveSystem.LoadData<Music>("MusicUnlocked");
             }
             // The platinum count is not reloaded when returning from a time trial, so the
             // in-memory count from that run is kept.
             if (SaveSystem.KeyExist("TimeTrialsPlatinumObtained") && GameManager.Instance.PrevState != GameStates.TimeTrial)
             {
-                _timeTrialsPlatinumObtained = (int)SaveSystem.LoadData<int>("TimeTrialsPlatinumObtained");
+                _timeTrialsPlatinumObtained = SaveSystem.LoadData<int>("TimeTrialsPlatinumObtained");
             }
 
             OnAchievementsUpdated.Invoke();
@@ -279,11 +279,11 @@ public class CollectablesManager : Singleton<CollectablesManager>
     /// </summary>
     private int GetEnumFromInt(int rangeMin, int rangeMax, int value)
     {
-        BitArray value1 = new BitArray(new int[] { value });
+        BitArray bits = new BitArray(new int[] { value });
         int skin = 0;
         for (int i = rangeMin; i <= rangeMax; i++)
         {
-            if (value1[i])
+            if (bits[i])
             {
                 skin = 1 << (i - rangeMin);
             }
@@ -626,7 +626,7 @@ public class CollectablesManager : Singleton<CollectablesManager>
 			Achievements converted = (Achievements)(object)achievement;
 			if (_achievementsCompleted.HasFlag(converted))
             {
-                AchievementCompleted((Achievements) (object) achievement, false, true);
+                AchievementCompleted(converted, false, true);
 			}
         }
 
