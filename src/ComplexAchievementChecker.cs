@@ -87,7 +87,7 @@ public class ComplexAchievementChecker : MonoBehaviour
 	{
 		// Mode 0 saves only the multiplayer flags and mode 1 only the single-player flags; any
 		// other mode saves nothing.
-		if(StaticInstance<GameManager>.Instance.GameMode == 0)
+		if(StaticInstance<GameManager>.Instance.GameMode == GameModes.Cooperative)
         {
 			SaveSystem.SaveData("NPCsMultiTalked", _npcTalked);
 		}

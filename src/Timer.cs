@@ -198,7 +198,7 @@ public class Timer : StaticInstance<Timer>
         CollectablesManager.Instance.RemoveAllProgress();
         CollectablesManager.Instance.SaveCollectables();
         
-        if (GameManager.Instance.GameMode == 0)
+        if (GameManager.Instance.GameMode == GameModes.Cooperative)
         {
             TransitionSystem.Instance.LoadScene(Scenes.VictorGame, UnityEngine.SceneManagement.LoadSceneMode.Single);
         }

@@ -48,7 +48,7 @@ namespace UIControllers
 
         public void SetGameModeMulti()
         {
-            StaticInstance<GameManager>.Instance.SetGameMode(0);
+            StaticInstance<GameManager>.Instance.SetGameMode(GameModes.Cooperative);
         }
     }
 }
