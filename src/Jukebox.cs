@@ -271,17 +271,16 @@ public class Jukebox : MonoBehaviour
 			{
 				Vector2 finalPosition = originalPositions[i];
 				finalPosition.x += _distanceToMoveHorizontal * direction;
-				// scaleToAdd is the start scale and finalScale the end scale, so the outgoing
-				// centre shrinks and the incoming one grows.
-				Vector3 scaleToAdd = Vector3.one * _smallScale;
-				Vector3 finalScale = scaleToAdd;
+				// The outgoing centre shrinks and the incoming one grows.
+				Vector3 startScale = Vector3.one * _smallScale;
+				Vector3 finalScale = startScale;
 				switch (direction)
 				{
 					case -1:
                         if(i == 1)
 						{
 							finalPosition.y = _originalVerticalPosition;
-							scaleToAdd = Vector3.one * _bigScale;
+							startScale = Vector3.one * _bigScale;
 						}
 						else if (i == 2)
 						{
@@ -302,7 +301,7 @@ public class Jukebox : MonoBehaviour
                         else if (i == 2)
 						{
 							finalPosition.y = _originalVerticalPosition;
-							scaleToAdd = Vector3.one * _bigScale;
+							startScale = Vector3.one * _bigScale;
 						}
 						else
 						{
@@ -314,7 +313,7 @@ public class Jukebox : MonoBehaviour
                         break;
                 }
                 disksToMove[i].localPosition = Vector3.Lerp(originalPositions[i], finalPosition, Mathp.Remap(t, 0, _animationTime));
-                disksToMove[i].localScale = Vector3.Lerp(scaleToAdd, finalScale, Mathp.Remap(t, 0, _animationTime));
+                disksToMove[i].localScale = Vector3.Lerp(startScale, finalScale, Mathp.Remap(t, 0, _animationTime));
             }
             // Unscaled time lets the carousel animate while the game is paused.
             t += Time.unscaledDeltaTime;
