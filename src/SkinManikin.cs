@@ -109,14 +109,12 @@ public class SkinManikin : Manikin
         // the second one.
         if (_skin != Skins.None)
         {
-            int offset = Mathp.FlagToInt((int)_skin);
-            OnEquipSkin.Invoke(offset, penguinID);
+            OnEquipSkin.Invoke(Mathp.FlagToInt((int)_skin), penguinID);
         }
 
         if (_singleSkin != SingleSkins.None)
         {
-            int offset = Mathp.FlagToInt((int)_singleSkin);
-            OnEquipSkin.Invoke(offset, penguinID);
+            OnEquipSkin.Invoke(Mathp.FlagToInt((int)_singleSkin), penguinID);
         }
 
         // The flag lives only on this instance and isn't saved, so the notification shows once per
