@@ -233,12 +233,12 @@ namespace UIControllers
             {
                 // totalTimer is read as ticks. For example, 36,000,000,000 ticks is one hour and
                 // shows as "01:00".
-                TimeSpan saveFileData = new TimeSpan(data.totalTimer);
+                TimeSpan totalTime = new TimeSpan(data.totalTimer);
 
                 // The timer text and the progress bar may be left unassigned in a variant.
                 if (totalTimer != null)
                 {
-                    totalTimer.text = $"{(int)saveFileData.TotalHours:00}:{saveFileData.Minutes:00}";
+                    totalTimer.text = $"{(int)totalTime.TotalHours:00}:{totalTime.Minutes:00}";
 
                 }
                 multiHeight.text = data.multiHeight + "m";
