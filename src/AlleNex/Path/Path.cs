@@ -177,27 +177,27 @@ namespace AlleNex.Path
                 }
                 // The range is copied before removal so the caller can still unsubscribe the
                 // removed points.
-                var deletedPoint = _points.GetRange(0,3);
+                var deletedPoints = _points.GetRange(0,3);
                 RemovePoint(0, 3);
                 SubtractIndexes(0);
-                return deletedPoint;
+                return deletedPoints;
             }
 
             // The last anchor of an open path has no following control point, so its two preceding
             // points are removed with it instead.
             if (anchorIndex == NumPoints - 1 && !_closed)
             {
-                var deletedPoint = _points.GetRange(anchorIndex - 2, 3);
+                var deletedPoints = _points.GetRange(anchorIndex - 2, 3);
                 RemovePoint(anchorIndex - 2, 3);
-                return deletedPoint;
+                return deletedPoints;
             }
 
             {
                 // Removes the anchor together with the control points on either side of it.
-                var deletedPoint = _points.GetRange(anchorIndex - 1, 3);
+                var deletedPoints = _points.GetRange(anchorIndex - 1, 3);
                 RemovePoint(anchorIndex - 1, 3);
                 SubtractIndexes(anchorIndex-1);
-                return deletedPoint;
+                return deletedPoints;
             }
         }
 
@@ -211,14 +211,14 @@ namespace AlleNex.Path
             // Controls at 3k+2 precede anchor 3k+3, and their opposite control is index+2.
             // Otherwise the point is at 3k+1, after anchor 3k, and its opposite control is
             // index-2.
-            bool tangentPoint = (index + 1) % 3 == 0;
-            int anchorIndex = tangentPoint ? index + 2 : index - 2;
-            int toCorrectIndex = tangentPoint ? index + 1 : index - 1;
+            bool beforeAnchor = (index + 1) % 3 == 0;
+            int oppositeIndex = beforeAnchor ? index + 2 : index - 2;
+            int anchorIndex = beforeAnchor ? index + 1 : index - 1;
 
-            if(toCorrectIndex >= NumPoints)
-                toCorrectIndex = 0;
+            if(anchorIndex >= NumPoints)
+                anchorIndex = 0;
 
-            if(anchorIndex < 0 || anchorIndex >= NumPoints)
+            if(oppositeIndex < 0 || oppositeIndex >= NumPoints)
             {
                 if(!_closed)
                     return;
@@ -226,22 +226,22 @@ namespace AlleNex.Path
 
             // Should moving the opposite control point fire PointMoved for it while this
             // correction runs, this check stops that correction from correcting back.
-            if(LoopIndex(anchorIndex) == _lastIndexMoved)
+            if(LoopIndex(oppositeIndex) == _lastIndexMoved)
             {
                 _lastIndexMoved = index;
                 return;
             }
 
-            var distance = _points[toCorrectIndex].Type == AnchorType.ALIGNED ? 
-                (_points[LoopIndex(toCorrectIndex)].Position - _points[LoopIndex(anchorIndex)].Position).magnitude
-                : (_points[LoopIndex(toCorrectIndex)].Position - _points[index].Position).magnitude;
+            var distance = _points[anchorIndex].Type == AnchorType.ALIGNED ? 
+                (_points[LoopIndex(anchorIndex)].Position - _points[LoopIndex(oppositeIndex)].Position).magnitude
+                : (_points[LoopIndex(anchorIndex)].Position - _points[index].Position).magnitude;
                 
-            var dir = (_points[LoopIndex(toCorrectIndex)].Position - _points[index].Position).normalized;
+            var dir = (_points[LoopIndex(anchorIndex)].Position - _points[index].Position).normalized;
             _lastIndexMoved = index;
-            _points[LoopIndex(anchorIndex)].Position = _points[LoopIndex(toCorrectIndex)].Position + dir * distance;
+            _points[LoopIndex(oppositeIndex)].Position = _points[LoopIndex(anchorIndex)].Position + dir * distance;
             // Flags the change so the controller's next transform check does not re-raise Move for
             // this programmatic move.
-            _points[LoopIndex(anchorIndex)].LocalTransformChanged = true;
+            _points[LoopIndex(oppositeIndex)].LocalTransformChanged = true;
             _lastIndexMoved = -1;
         }
 
@@ -334,16 +334,16 @@ namespace AlleNex.Path
         {
             // The threshold shrinks to the best distance found, so only anchors closer than 0.05
             // can be returned. -1 means none qualified.
-            var maxAnchorDstPercent = .05f;
+            var minAnchorDst = .05f;
             var closestAnchorIndex = -1;
 
             for (var i = 0; i < NumPoints; i += 3)
             {
                 // Adding offset to both operands cancels out, so the result is the plain distance.
                 float dst = Vector3.Distance(point + offset, this[i].Position + offset);
-                if (dst < maxAnchorDstPercent)
+                if (dst < minAnchorDst)
                 {
-                    maxAnchorDstPercent = dst;
+                    minAnchorDst = dst;
                     closestAnchorIndex = i;
                 }
             }
