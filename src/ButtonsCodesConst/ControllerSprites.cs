@@ -31,54 +31,54 @@ namespace ButtonsCodesConst
             {
                 if (id == 0)
                 {
-                    code = 26;
+                    code = (int)GamepadButtonCode.LeftStickRight;
                 }
                 else if(id == 1)
                 {
-                    code = 31;
+                    code = (int)GamepadButtonCode.LeftStickUp;
                 }
                 else if(id == 2)
                 {
-                    code = 28;
+                    code = (int)GamepadButtonCode.RightStickRight;
                 }
                 else if(id == 3)
                 {
-                    code = 33;
+                    code = (int)GamepadButtonCode.RightStickUp;
                 }
                 else if(id == 19)
                 {
-                    code = 19;
+                    code = (int)GamepadButtonCode.DPadUp;
                 }
                 else if(id == 20)
                 {
-                    code = 20;
+                    code = (int)GamepadButtonCode.DPadRight;
                 }
             }
             else if (range == AxisRange.Negative)
             {
                 if (id == 0)
                 {
-                    code = 30;
+                    code = (int)GamepadButtonCode.LeftStickLeft;
                 }
                 else if(id == 1)
                 {
-                    code = 27;
+                    code = (int)GamepadButtonCode.LeftStickDown;
                 }
                 else if(id == 2)
                 {
-                    code = 32;
+                    code = (int)GamepadButtonCode.RightStickLeft;
                 }
                 else if(id == 3)
                 {
-                    code = 29;
+                    code = (int)GamepadButtonCode.RightStickDown;
                 }
                 else if(id == 19)
                 {
-                    code = 21;
+                    code = (int)GamepadButtonCode.DPadDown;
                 }
                 else if(id == 20)
                 {
-                    code = 22;
+                    code = (int)GamepadButtonCode.DPadLeft;
                 }
             }
             
