@@ -115,7 +115,6 @@ namespace Game.Tests
             }
         }
 
-        // J77
         [Theory]
         [InlineData("Local")]
         [InlineData("Host")]
@@ -137,7 +136,7 @@ namespace Game.Tests
             Assert.Equal(button == "Join", lobby.IsConnecting);
         }
 
-        // J79: the players' names move to their lower labels in the states that ask for it.
+        // The players' names move to their lower labels in the states that ask for it.
         [Fact]
         public void NameLabelsFollowTheGameState()
         {
@@ -151,7 +150,7 @@ namespace Game.Tests
             Assert.True(Shown(lobby, "_clientNameDisplay") && !Shown(lobby, "_clientNameLowerDisplay"));
         }
 
-        // J77, J78: a first-time Steam player gets a Connect user; any other failure shows its code for 3 s.
+        // A first-time Steam player gets a Connect user; any other failure shows its code for 3 s.
         [Theory]
         [InlineData(Result.InvalidUser, true)]
         [InlineData(Result.NoConnection, false)]
@@ -177,7 +176,7 @@ namespace Game.Tests
             Assert.Equal(succeeds, Net.IsHost);
         }
 
-        // J78: on Steam, signed in means its client runs; on Epic, an Epic login.
+        // On Steam, signed in means its client runs; on Epic, an Epic login.
         [Theory]
         [InlineData(ShopSelector.Shops.Steam, true, true)]
         [InlineData(ShopSelector.Shops.Steam, false, false)]
@@ -204,7 +203,6 @@ namespace Game.Tests
             Assert.Equal(loggedIn, EOSLoginController.Instance.CheckIfLoggedIn());
         }
 
-        // J79
         [Fact]
         public void HostGetsASixCharacterCodeAndATwoMemberLobby()
         {
@@ -243,7 +241,6 @@ namespace Game.Tests
             Assert.False(Shown(lobby, "_connectionLostErrorDisplay"));
         }
 
-        // J80
         [Fact]
         public void GuestJoinsTheLobbyOfASixCharacterCode()
         {
@@ -287,7 +284,6 @@ namespace Game.Tests
             Assert.False(Shown(lobby, "_wrongCodeErrorDisplay"));
         }
 
-        // J81
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -334,7 +330,6 @@ namespace Game.Tests
             return lobby;
         }
 
-        // J82
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -379,7 +374,7 @@ namespace Game.Tests
             Assert.Equal("CharacterSelection", GameManager.Instance.GetCurrentFSMStateName());
         }
 
-        // J83: the host's button asks the address service (here, its replacement on this machine) and
+        // The host's button asks the address service (here, its replacement on this machine) and
         // hosts on the answer; the client's button joins the address in the field.
         [Fact]
         public void DirectIpHostsOnItsAnsweredAddressAndTheClientJoinsIt()
@@ -409,7 +404,7 @@ namespace Game.Tests
             Assert.Contains("Log: Connected to host successfully", Loop.Log);
         }
 
-        // J84: the guest answers each ping 3 frames (50 ms) after the host sent it.
+        // The guest answers each ping 3 frames (50 ms) after the host sent it.
         [Fact]
         public void HostShowsTheGuestsPingEveryThreeSeconds()
         {
@@ -452,7 +447,7 @@ namespace Game.Tests
             Assert.Equal(host, SaveSystem.FileExist(0));
         }
 
-        // J85: the process is the guest; its save folder holds the host's save.
+        // The process is the guest; its save folder holds the host's save.
         [Fact]
         public void GuestLoadTakesTheHostsSavedProgress()
         {
@@ -495,7 +490,6 @@ namespace Game.Tests
             Assert.DoesNotContain(Loop.Log, line => line.Contains("DLCTimeLineShown"));
         }
 
-        // J86
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -547,7 +541,6 @@ namespace Game.Tests
             Assert.True(Sent("Game"));
         }
 
-        // J87
         [Theory]
         [InlineData(0)]
         [InlineData(1)]
