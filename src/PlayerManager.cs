@@ -9,9 +9,8 @@ using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine.Assertions;
 using AddRopeSkin = UpdateRopeSkin.AddRopeSkin;
-using _Scripts.Electric_Objects
+using _Scripts.Electric_Objects;
 
-;
 public partial class PlayerManager : NetworkSingleton<PlayerManager>
 {
     private NetworkManager _networkManager;
