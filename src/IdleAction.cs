@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using PlayMaker;
+using HutongGames.PlayMaker;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "PenguinActions", menuName = "Actions/Idle", order = 1)]

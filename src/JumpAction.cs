@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using EVVONEX.Effects.Audio;
-using PlayMaker;
+using HutongGames.PlayMaker;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "PenguinJump", menuName = "Actions/Jump", order = 1)]

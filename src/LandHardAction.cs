@@ -1,4 +1,4 @@
-using PlayMaker;
+using HutongGames.PlayMaker;
 using UnityEngine;
 
 /// <summary>

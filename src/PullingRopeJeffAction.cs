@@ -1,4 +1,4 @@
-using PlayMaker;
+using HutongGames.PlayMaker;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "PenguinPullRope", menuName = "Actions/PullRopeJeff", order = 1)]
