@@ -13,8 +13,3 @@ public class PlayMakerFSM : MonoBehaviour
 
     public void SendEvent(string eventName) => Fsm.Event(new FsmEvent(eventName));
 }
-
-namespace PlayMaker
-{
-    internal static class NamespacePlaceholder { }
-}
