@@ -42,7 +42,7 @@ public class JeffMultiZone : MonoBehaviour
     {
         // Only objects on layer 13 with the "Jeff" tag start the cinematic; other objects on that
         // layer are ignored.
-        if (collision.gameObject.layer == 13)
+        if (collision.gameObject.layer == LayerUtils.GRABS)
         {
             if (collision.tag != "Jeff")
             {

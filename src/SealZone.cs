@@ -24,7 +24,7 @@ public class SealZone : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if(collision.gameObject.layer == 13)
+        if(collision.gameObject.layer == LayerUtils.GRABS)
         {
             if(collision.gameObject.tag != "Seal")
             {
