@@ -131,13 +131,13 @@ namespace Map.Circuits
         private IEnumerator TurnOnAnimation()
         {
             // Emission rises from _particleEmission.x to .y while the circuit fills.
-            float _time = 0;
+            float time = 0;
             _circuit.TurnFlip(false);
             StartCoroutine(WaitOneFrameForEnablingParticles());
-            while (_time < _switchOnTime)
+            while (time < _switchOnTime)
             {
-                _time += Time.deltaTime;
-                var value = _time.Remap(0, _switchOnTime);
+                time += Time.deltaTime;
+                var value = time.Remap(0, _switchOnTime);
                 _circuit.UpdateFill(value);
                 if (!_particlesNull)
                 {
@@ -201,14 +201,14 @@ namespace Map.Circuits
 
         private IEnumerator TurnOffAnimation()
         {
-            float _time = _switchOffTime;
+            float time = _switchOffTime;
             _circuit.TurnFlip(true);
-            // Runs until _time drops below zero, so the last frame draws a value just past the
+            // Runs until time drops below zero, so the last frame draws a value just past the
             // empty end.
-            while (_time >= 0)
+            while (time >= 0)
             {
-                _time -= Time.deltaTime;
-                var value = _time.Remap(0, _switchOffTime);
+                time -= Time.deltaTime;
+                var value = time.Remap(0, _switchOffTime);
                 _circuit.UpdateFill(value);
                 if (!_particlesNull)
                 {

@@ -44,30 +44,30 @@ namespace Map.Circuits
         {
             // The beam passes through these layers; the complement (~) is used as the raycast
             // mask.
-            LayerMask numFilter = LayerMask.GetMask(
+            LayerMask passThroughLayers = LayerMask.GetMask(
                 "Button",
                 "CameraCollider",
                 "NPC",
                 "Music");
             // Two parallel rays, one from each edge of the beam, so an obstacle touching only one
             // edge still cuts it.
-            RaycastHit2D leftHit = Physics2D.Raycast(_laserLeft.position, transform.up, _maxDistance, ~numFilter);
-            RaycastHit2D rightHit = Physics2D.Raycast(_laserRight.position, transform.up, _maxDistance, ~numFilter);
+            RaycastHit2D leftHit = Physics2D.Raycast(_laserLeft.position, transform.up, _maxDistance, ~passThroughLayers);
+            RaycastHit2D rightHit = Physics2D.Raycast(_laserRight.position, transform.up, _maxDistance, ~passThroughLayers);
 
-            Vector3 _vector = _laser.transform.localScale;
-            Vector3 hitPOs = _laserHitParticles.transform.localPosition;
+            Vector3 scale = _laser.transform.localScale;
+            Vector3 hitPosition = _laserHitParticles.transform.localPosition;
             
             if (leftHit.collider != null && rightHit.collider != null)
             {
                 // When both rays hit, the nearer hit sets the beam length.
-                _vector.y = Vector3.Distance(_laserLeft.position, leftHit.point) <
+                scale.y = Vector3.Distance(_laserLeft.position, leftHit.point) <
                                 Vector3.Distance(_laserRight.position, rightHit.point)
                     ? leftHit.distance
                     : rightHit.distance;
                 // The beam's local Y scale is set to the hit distance in world units.
-                _laser.transform.localScale = _vector;
-                hitPOs.y = (_vector.y + _offset);
-                _laserHitParticles.transform.localPosition = hitPOs;
+                _laser.transform.localScale = scale;
+                hitPosition.y = (scale.y + _offset);
+                _laserHitParticles.transform.localPosition = hitPosition;
                 
                 // A hit on layer 9 by either ray fires the laser. This runs every frame, but
                 // CollideWithPlayer ignores calls while _ableToPress is false.
@@ -78,10 +78,10 @@ namespace Map.Circuits
             }
             else if (leftHit.collider != null)
             {
-                _vector.y = leftHit.distance;
-                _laser.transform.localScale = _vector;
-                hitPOs.y = (_vector.y + _offset);
-                _laserHitParticles.transform.localPosition = hitPOs;
+                scale.y = leftHit.distance;
+                _laser.transform.localScale = scale;
+                hitPosition.y = (scale.y + _offset);
+                _laserHitParticles.transform.localPosition = hitPosition;
                 
                 if (leftHit.collider.gameObject.layer == 9)
                 {
@@ -90,10 +90,10 @@ namespace Map.Circuits
             }
             else if (rightHit.collider != null)
             {
-                _vector.y = rightHit.distance;
-                _laser.transform.localScale = _vector;
-                hitPOs.y = (_vector.y + _offset);
-                _laserHitParticles.transform.localPosition = hitPOs;
+                scale.y = rightHit.distance;
+                _laser.transform.localScale = scale;
+                hitPosition.y = (scale.y + _offset);
+                _laserHitParticles.transform.localPosition = hitPosition;
                 
                 if (rightHit.collider.gameObject.layer == 9)
                 {
@@ -103,10 +103,10 @@ namespace Map.Circuits
             else
             {
                 // With no hit, the beam extends to the full _maxDistance.
-                _vector.y = _maxDistance;
-                _laser.transform.localScale = _vector;
-                hitPOs.y = (_vector.y + _offset);
-                _laserHitParticles.transform.localPosition = hitPOs;
+                scale.y = _maxDistance;
+                _laser.transform.localScale = scale;
+                hitPosition.y = (scale.y + _offset);
+                _laserHitParticles.transform.localPosition = hitPosition;
             }
         }
 
@@ -118,8 +118,8 @@ namespace Map.Circuits
             }
             _laserRenderer.sprite = _disabledSprite;
             _light.color = _disabledColor;
-            var _vector = _laser.transform.localScale;
-            _laser.transform.localScale = _vector;
+            var scale = _laser.transform.localScale;
+            _laser.transform.localScale = scale;
             _sendingEnergy = true;
             _ableToPress = false;
             SendEnergy();
