@@ -31,13 +31,13 @@ public class BossFaceFollow : MonoBehaviour
         desiredPosition = new Vector3(desiredXPosition, desiredPosition.y, desiredPosition.z);
 
         // Move towards the desired position, the movement need to be clamped so it can't move more than _maxMovement.
-        float _didirection = Mathf.Sign(_pivotFace.position.x - desiredXPosition);
+        float direction = Mathf.Sign(_pivotFace.position.x - desiredXPosition);
         
         // Moves at most _maxMovement units per second.
         _pivotFace.position = Vector3.MoveTowards(_pivotFace.position, desiredPosition, _maxMovement * Time.deltaTime);
         // Tilts toward the target, at most 10 degrees to the offset's side, turning at most
         // _rotationSpeed degrees per second.
-        _pivotFace.transform.rotation = Quaternion.RotateTowards(_pivotFace.transform.rotation, Quaternion.Euler(0, 0, Mathf.Lerp(0, -10 * _didirection, Mathp.Remap((_pivotFace.position.x - desiredXPosition) * _didirection, 0f, 5f))), _rotationSpeed * Time.deltaTime);
+        _pivotFace.transform.rotation = Quaternion.RotateTowards(_pivotFace.transform.rotation, Quaternion.Euler(0, 0, Mathf.Lerp(0, -10 * direction, Mathp.Remap((_pivotFace.position.x - desiredXPosition) * direction, 0f, 5f))), _rotationSpeed * Time.deltaTime);
     }
 
     // If the bread enter it will start following it.

@@ -158,13 +158,13 @@ public class Mill : ElectricObject
         else
         {
             _rotationTimer += Time.deltaTime;
-            var yRot = Mathf.Lerp(_initialRotation, finalRotation, _rotationTimer.Remap(0, _timeToRotate));
+            var zRotation = Mathf.Lerp(_initialRotation, finalRotation, _rotationTimer.Remap(0, _timeToRotate));
 
             // Off-screen rotation is skipped unless a turn already started on screen, so a visible
             // turn is never cut short.
             if (visible.IsVisible || _wasRotating)
             {
-                transform.rotation = Quaternion.Euler(0, 0, yRot);
+                transform.rotation = Quaternion.Euler(0, 0, zRotation);
                 _wasRotating = true;
             }
 
@@ -180,7 +180,7 @@ public class Mill : ElectricObject
                 
                 // Clients leave the final pose to the host.
                 if (!NetworkSingleton<PlayerManager>.Instance.IsOnline.Value || Unity.Netcode.NetworkManager.Singleton.IsHost)
-                    transform.rotation = Quaternion.Euler(0, 0, yRot);
+                    transform.rotation = Quaternion.Euler(0, 0, zRotation);
                 // Next turn starts from this turn's final angle, not the transform, which a client
                 // leaves to the host and does not move off-screen; kept within 0–360, so the
                 // target may exceed 360 and Lerp still moves by exactly _angle.
@@ -256,7 +256,7 @@ public class Mill : ElectricObject
         // i shrinks each swing, so the extra pause time shortens and later swings finish sooner;
         // the loop ends only when stopped from outside, off-screen or without power.
         int i = _anticipationSwings / 2;
-        var v = _anticipationRotation / (rotationTime + pauseTime * i);
+        var speed = _anticipationRotation / (rotationTime + pauseTime * i);
         Quaternion targetRotation = Quaternion.Euler(0.0f, 0.0f, angle);
         
         if (_anticipationSound != null)
@@ -276,7 +276,7 @@ public class Mill : ElectricObject
                     transform.rotation = Quaternion.Euler(0,0, angle);
                 direction *= -1;
                 angle += _anticipationRotation * 2 * direction;
-                v = _anticipationRotation * 2/ (rotationTime + pauseTime * i);
+                speed = _anticipationRotation * 2/ (rotationTime + pauseTime * i);
                 targetRotation = Quaternion.Euler(0.0f, 0.0f, angle);
                 t = 0;
             }
@@ -284,7 +284,7 @@ public class Mill : ElectricObject
             if (visible.IsVisible && _hasElectricity)
             {
                 if(!NetworkSingleton<PlayerManager>.Instance.IsOnline.Value || Unity.Netcode.NetworkManager.Singleton.IsHost)
-                    transform.rotation = Quaternion.RotateTowards(transform.rotation, targetRotation, v * Time.deltaTime);
+                    transform.rotation = Quaternion.RotateTowards(transform.rotation, targetRotation, speed * Time.deltaTime);
             }
             else
             { 

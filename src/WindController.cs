@@ -124,12 +124,12 @@ public class WindController : NetworkBehaviour
             _windParticlesController?.StopWindParticles();
 
             
-            while (TimePassed(_windWaitTime))
+            while (WithinTime(_windWaitTime))
             {
                 // The warning sound starts 1.2 s before the wind returns. The IsPlaying check
                 // keeps it from restarting every frame. If _windWaitTime is under 1.2, it starts
                 // as soon as the wait begins.
-                if (!TimePassed(_windWaitTime - 1.2f) && !_windSound.IsPlaying())
+                if (!WithinTime(_windWaitTime - 1.2f) && !_windSound.IsPlaying())
                 {
                     _windSound.Play();
                     if(NetworkSingleton<PlayerManager>.Instance.IsOnline.Value)
@@ -158,7 +158,7 @@ public class WindController : NetworkBehaviour
             _windParticlesController?.PlayWindParticles();
             WindStarted?.Invoke(this);
 
-            while (TimePassed(_windActiveTime))
+            while (WithinTime(_windActiveTime))
             {
                 yield return null;
             }
@@ -173,7 +173,7 @@ public class WindController : NetworkBehaviour
     /// <summary>
     /// Returns true while the corrected elapsed time is still within waitTime.
     /// </summary>
-    private bool TimePassed(float waitTime)
+    private bool WithinTime(float waitTime)
     {
         return (GlobalTimer.Instance.GlobalDecimalTimer - _startTime - (decimal)_error) <= (decimal)waitTime;
     }

@@ -70,8 +70,8 @@ public class WindPlatformController : MonoBehaviour
         _swingPlatformController.WindStopped();
     }
 
-    private void WindStarted(WindController obj)
+    private void WindStarted(WindController wind)
     {
-        _swingPlatformController.WindStarted(obj);
+        _swingPlatformController.WindStarted(wind);
     }
 }

@@ -37,9 +37,9 @@ namespace EVVONEX.Effects
         /// <summary>
         /// Several tags share a type. Unknown or untagged ground falls back to SNOW.
         /// </summary>
-        private TerrainType GetTerrainType(string t)
+        private TerrainType GetTerrainType(string groundTag)
         {
-            switch (t)
+            switch (groundTag)
             {
                 case "Snow":
                     return TerrainType.SNOW;
