@@ -28,7 +28,7 @@ public class KidsBall : MonoBehaviour
         // A change of parent, such as a player grabbing the ball, counts as stealing it.
         if(_ball.parent != _ballParent)
         {
-            StealBall(); ;
+            StealBall();
         }
     }
 
