@@ -57,8 +57,7 @@ public class ChristmasTree : NetworkBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        // Layer 13 is the present layer, as the comment inside states.
-        if (collision.gameObject.layer == 13)
+        if (collision.gameObject.layer == LayerUtils.GRABS)
         {
             // Present Layer
             if (collision.tag != "ChristmasPresent") return;

@@ -64,7 +64,7 @@ public class PainterCanvasReceiber : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.gameObject.layer == 13)
+        if (collision.gameObject.layer == LayerUtils.GRABS)
         {
             if(collision.tag != "Canvas")
             {
