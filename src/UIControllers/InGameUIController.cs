@@ -54,7 +54,7 @@ namespace UIControllers
             // --- Load/Restore Game State ---
             if (SaveSystem.FileExist(StaticInstance<GameManager>.Instance.SaveFileSelected))
             {
-                if (_gameMode==0) // Multiplayer mode
+                if (_gameMode==GameModes.Cooperative) // Multiplayer mode
                 {
                     // Check if it's a resumed multiplayer game
                     if (SaveSystem.KeyExist("Multiplayer_Saved"))
@@ -176,7 +176,7 @@ namespace UIControllers
             // The black fade is removed one frame later, so the first frame is drawn covered.
             StartCoroutine(DestroyBlackFadeWithDelay());
 
-            if (_gameMode == 0) // Multiplayer mode setup
+            if (_gameMode == GameModes.Cooperative) // Multiplayer mode setup
             {
                 // Awake reads this marker on the next load of this mode to resume instead of
                 // playing the intro.
@@ -323,7 +323,7 @@ namespace UIControllers
         void ShowNotifications()
         {
             // Each completion flag is cleared after use, so it shows once.
-            if (StaticInstance<GameManager>.Instance.GameMode==0 && StaticInstance<GameManager>.Instance.MultiPlayerCompleted)
+            if (StaticInstance<GameManager>.Instance.GameMode==GameModes.Cooperative && StaticInstance<GameManager>.Instance.MultiPlayerCompleted)
             {
                 StaticInstance<CollectablesManager>.Instance.ShowAchievementNotification(Achievements.FinishMulty);
                 StaticInstance<CollectablesManager>.Instance.UnlockMusic(Music.Remix1, true);
