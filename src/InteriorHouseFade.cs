@@ -96,14 +96,14 @@ public class InteriorHouseFade : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades tilemaps and inside renderers from value1 to value2, and outside renderers the
+    /// Fades tilemaps and inside renderers from startAlpha to endAlpha, and outside renderers the
     /// opposite way, as a cross-fade. Tilemap colliders are switched before the fade begins.
     /// </summary>
-    private IEnumerator FadeSprites(int value1, int value2)
+    private IEnumerator FadeSprites(int startAlpha, int endAlpha)
     {
         float t = 0;
 
-        if (value1 == 1)
+        if (startAlpha == 1)
         {
             foreach (var tilemap in _tileMaps)
             {
@@ -133,21 +133,21 @@ public class InteriorHouseFade : MonoBehaviour
             foreach (var tilemap in _tileMaps)
             {
                 Color color = tilemap.color;
-                color.a = Mathf.Lerp(value1, value2, Mathp.Remap(t, 0, _fadeTime));
+                color.a = Mathf.Lerp(startAlpha, endAlpha, Mathp.Remap(t, 0, _fadeTime));
                 tilemap.color = color;
             }
 
             foreach (var render in _insideHouseRenderer)
             {
                 Color color = render.color;
-                color.a = Mathf.Lerp(value1, value2, Mathp.Remap(t, 0, _fadeTime));
+                color.a = Mathf.Lerp(startAlpha, endAlpha, Mathp.Remap(t, 0, _fadeTime));
                 render.color = color;
             }
 
             foreach (var render in _outsideHouseRenderer)
             {
                 Color color = render.color;
-                color.a = Mathf.Lerp(value2, value1, Mathp.Remap(t, 0, _fadeTime));
+                color.a = Mathf.Lerp(endAlpha, startAlpha, Mathp.Remap(t, 0, _fadeTime));
                 render.color = color;
             }
 
