@@ -188,7 +188,6 @@ namespace Game.Tests
         static void NoExceptions() => Assert.True(!Loop.Log.Any(line => line.StartsWith("Exception")), string.Join("\n", Loop.Log));
         static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, $"{expected} != {actual}");
 
-        // J69
         [Fact]
         public void TheFirstEntryPlaysTheIntroAndLaterEntriesResumeTheSave()
         {
@@ -203,7 +202,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J28
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -231,7 +229,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J74
         [Fact]
         public void TheEndingWalksThePenguinsToTheirMarksAndRollsTheCredits()
         {
@@ -272,7 +269,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J74, J69, J70
         [Fact]
         public void AfterTheCreditsTheLoopTimelineShowsTheCompletionOnce()
         {
@@ -304,7 +300,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J70
         [Fact]
         public void TimelineSignalsHandBackInputAndOpenTheTimeTrialPopup()
         {
@@ -320,7 +315,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J75
         [Fact]
         public void RingingTheBellEndsTheBellHouseAndReturnsToTheGame()
         {
@@ -353,7 +347,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J76
         [Fact]
         public void TheMolesCinematicPlaysThenTheMolesDance()
         {
@@ -389,7 +382,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J71
         [Fact]
         public void HoldingThePlantButtonSavesTheFlagInFrontOfThePenguin()
         {
@@ -428,7 +420,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J72
         [Fact]
         public void CharlieIsRefusedWithoutAFlagOrToASecondCallerAndFliesBackOnRelease()
         {
@@ -455,7 +446,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // J73
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

@@ -145,7 +145,7 @@ namespace Game.Tests
             return read;
         }
 
-        #region J55 Dialogs, J56 Missions
+        #region Dialogs, Missions
         [Fact]
         public void BothPenguinsInRangeTalkToAnNpcLineByLine()
         {
@@ -224,7 +224,7 @@ namespace Game.Tests
         }
         #endregion
 
-        #region J57 Moles, J58 Christmas tree
+        #region Moles, Christmas tree
         /// <summary>The moles' scene: the order controller, each mole with its dialog, and the finale.</summary>
         MoleOrderController Moles(params Music[] tracks)
         {
@@ -325,7 +325,7 @@ namespace Game.Tests
         }
         #endregion
 
-        #region J59 Halloween, J60 Seasonal events
+        #region Halloween, Seasonal events
         static PlayableDirector Director(GameObject go, string name) => Add<PlayableDirector>(Build(name, go), ("_duration", 2.0));
         static bool Playing(PlayableDirector director) => PlayablesHost.IsPlaying(director);
         static IReadOnlyList<string> Events() => PlayMakerHost.Received(GameManager.Instance.GetComponent<PlayMakerFSM>());
@@ -414,7 +414,7 @@ namespace Game.Tests
         }
         #endregion
 
-        #region J61 Painter, J62 Journal
+        #region Painter, Journal
         [Fact]
         public void TheCanvasBroughtToThePainterCompletesItsMissionAndOpensTheGallery()
         {
@@ -482,7 +482,7 @@ namespace Game.Tests
         }
         #endregion
 
-        #region J63 Background NPCs, J64 Environment effects
+        #region Background NPCs, Environment effects
         [Fact]
         public void TheLaundryFollowsTheWind()
         {
@@ -589,7 +589,7 @@ namespace Game.Tests
         }
         #endregion
 
-        #region J65 Camera aids, J66 Arrow, J67 Tutorial signs, J68 DLC object zone
+        #region Camera aids, Arrow, Tutorial signs, DLC object zone
         [Fact]
         public void AnOffScreenTargetGetsAMarkerAtTheScreenEdgeAndTheCameraXIsPinned()
         {
