@@ -17,7 +17,7 @@ public class ComplexAchievementChecker : MonoBehaviour
 	private int _startFallingMeterCount;
 	private int _startMeterCount;
 	private int _metersWithoutFalling;
-	private bool _waitOneFrame;
+	private bool _startDelayOver;
 	private bool _callingCharlie;
 
 	private void Awake()
@@ -55,15 +55,15 @@ public class ComplexAchievementChecker : MonoBehaviour
 		_bread.OnStateChanged?.AddListener(StateChanged);
 		_fred.OnStateChanged?.AddListener(StateChanged);
 		Dialoger.NPCTalked?.AddListener(NPCTalked);
-		StartCoroutine(WaitOneFrame());
+		StartCoroutine(WaitStartDelay());
 	}
 
-	private IEnumerator WaitOneFrame()
+	private IEnumerator WaitStartDelay()
     {
 		// Update does nothing until this half-second delay ends. The talk-to-all check also runs
 		// once here, so a save that already holds every flag awards it at once.
 		yield return new WaitForSeconds(0.5f);
-		_waitOneFrame = true;
+		_startDelayOver = true;
 		if (_npcTalked.HasAllFlags() && _npcSingle.HasAllFlags())
 		{
 			StaticInstance<CollectablesManager>.Instance.AchievementCompleted(Achievements.TalkAllNPC, true);
@@ -129,7 +129,7 @@ public class ComplexAchievementChecker : MonoBehaviour
 
 	private void Update()
 	{
-		if(!_waitOneFrame) return;
+		if(!_startDelayOver) return;
 
 		if (!StaticInstance<CollectablesManager>.Instance.HasAchievement(Achievements.NoFall100))
 		{
