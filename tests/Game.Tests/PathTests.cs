@@ -144,6 +144,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FirstDragAfterAnAddedSegmentMovesTheOppositeControl()
+        {
+            PathCreator creator = Creator();
+            creator.CreateAndAdSegment(new Vector3(6, 1));
+            creator.CreateAndAdSegment(new Vector3(9, 3));
+            Loop.Step();
+            Vector3 anchor = creator.Path[3].Position;
+
+            creator.Path[2].Position += Vector3.down;
+            Loop.Step();
+            Loop.Step();
+
+            Near((anchor - creator.Path[2].Position).normalized, (creator.Path[4].Position - anchor).normalized);
+        }
+
+        [Fact]
         public void ClosestSegmentAndAnchorAreFoundNearTheCurveOnly()
         {
             PathCreator creator = Creator(new Vector3(5, 0), new Vector3(9, 0));

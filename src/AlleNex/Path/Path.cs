@@ -238,10 +238,12 @@ namespace AlleNex.Path
                 
             var dir = (_points[LoopIndex(anchorIndex)].Position - _points[index].Position).normalized;
             _lastIndexMoved = index;
+            var oppositePosition = _points[LoopIndex(oppositeIndex)].Position;
             _points[LoopIndex(oppositeIndex)].Position = _points[LoopIndex(anchorIndex)].Position + dir * distance;
-            // Flags the change so the controller's next transform check does not re-raise Move for
-            // this programmatic move.
-            _points[LoopIndex(oppositeIndex)].LocalTransformChanged = true;
+            // Flags a real change so the controller's next transform check does not re-raise Move for
+            // this programmatic move. A point written to where it stands is not flagged, since its
+            // controller sees no change to clear the flag, and would skip the next real move instead.
+            _points[LoopIndex(oppositeIndex)].LocalTransformChanged |= _points[LoopIndex(oppositeIndex)].Position != oppositePosition;
             _lastIndexMoved = -1;
         }
 
